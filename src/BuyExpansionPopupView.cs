@@ -1,0 +1,41 @@
+using UnityEngine;
+
+/// <summary>
+/// Offers a land expansion for either currency. The keys "Cash" and "Gold" must match the currency
+/// names used in Currencies.
+/// </summary>
+public class BuyExpansionPopupView : PopupBaseView
+{
+    public UILabel GoldLabel;
+
+    public UILabel CashLabel;
+
+    public BuyExpansionPopupView()
+    {
+    }
+
+    public void OnBuyWithCashClicked()
+    {
+        if (!base.PopupState.Closed)
+        {
+            (base.State as BuyExpansionPopupState).BuyWith("Cash");
+        }
+    }
+
+    public void OnBuyWithGoldClicked()
+    {
+        if (!base.PopupState.Closed)
+        {
+            (base.State as BuyExpansionPopupState).BuyWith("Gold");
+        }
+    }
+
+    public void SetPrice(IXBEROEngine.Currencies price)
+    {
+        string gameCurrency = IXBEROEngine.Formatter.GameCurrency(price.GetValue("Gold"));
+        string str = IXBEROEngine.Formatter.GameCurrency(price.GetValue("Cash"));
+        // The gold price is shown with the diamonds text.
+        this.GoldLabel.text = string.Format(Localization.Get("buy_with_diamonds"), gameCurrency);
+        this.CashLabel.text = string.Format(Localization.Get("buy_with_cash"), str);
+    }
+}
