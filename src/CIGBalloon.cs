@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
-using SUISS.Core;
-using SUISS.Scheduling;
-using SUISSEngine;
+using IXBERO.Core;
+using IXBERO.Scheduling;
+using IXBEROEngine;
 using UnityEngine;
 
 /// <summary>

@@ -110,8 +110,8 @@ public class CIGCommunityBuilding : CIGBuilding {
 
 			decimal upgradeCost;
 			upgradeCost = UpgradeHappiness(CurrentLevel + 1);
-			upgradeCost *= variables.UpgradeCostPerHappiness;
-			upgradeCost *= variables.UpgradeEnvironmentalMultiplier( CurrentLevel );
+			upgradeCost *= (decimal)variables.UpgradeCostPerHappiness;
+			upgradeCost *= (decimal)variables.UpgradeEnvironmentalMultiplier( CurrentLevel );
 
 			// The happiness-based cost applies only if it beats the base cash cost. For example,
 			// 10 happiness × 2.5 × 1.2 gives 30 Cash, and 12.3 rounds up to 13.

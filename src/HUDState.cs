@@ -381,7 +381,7 @@ public class HUDState : State
     {
         // Starts road placement with the prefab held by the road selection state. Nothing happens
         // if that state is not found.
-        var popup = fsm.GetState<RoadSelectionPopupState>();
+        var popup = _fsm.GetState<RoadSelectionPopupState>();
         if (popup is RoadSelectionPopupState)
         {
             var roadSelectionState = (RoadSelectionPopupState)popup;

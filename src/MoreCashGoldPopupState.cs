@@ -1,5 +1,5 @@
-using SUISS.Core;
-using SUISSEngine;
+using IXBERO.Core;
+using IXBEROEngine;
 using System;
 using UnityEngine;
 
@@ -150,13 +150,13 @@ public class MoreCashGoldPopupState : SingletonMonobehaviour<MoreCashGoldPopupSt
                 else
                 {
                     // Needs save.
-                    SUISS.Storage.Storage.Get(SUISS.Storage.StorageLifecycle.Forever).Root["UnprocessedPurchase"] = purchased;
+                    IXBERO.Storage.Storage.Get(IXBERO.Storage.StorageLifecycle.Forever).Root["UnprocessedPurchase"] = purchased;
                     openedPopup = true;
                 }
                 // Runs after the currencies are granted or stored, so the order is dropped and
                 // saved only once its value is held.
                 PurchaseDatabase.RemovePurchase(orderId);
-                SUISS.Storage.Storage.SaveAll(false);
+                IXBERO.Storage.Storage.SaveAll(false);
 
                 if (PopupManager.IsAvailable)
                     PopupManager.Instance.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_succeeded_title"),

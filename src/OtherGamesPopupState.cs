@@ -1,6 +1,6 @@
-using SUISS.Core;
-using SUISS.Promo;
-using SUISSEngine;
+using IXBERO.Core;
+using IXBERO.Promo;
+using IXBEROEngine;
 using UnityEngine;
 
 /// <summary>

@@ -7,7 +7,7 @@ public class PromoPopupView : PopupBaseView
     [SerializeField]
     private UITexture promoImage;
 
-    public void SetPromoGame(QuanoTroGame game)
+    public void SetPromoGame(SparkSocGame game)
     {
         // With no game or no image, the previous texture is left in place.
         if (game != null && game.PromoImage != null) 

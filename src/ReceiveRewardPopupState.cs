@@ -1,5 +1,5 @@
 using UnityEngine;
-using SUISSEngine;
+using IXBEROEngine;
 
 /// <summary>
 /// Shows the reward of an unlocked achievement.

@@ -1,5 +1,5 @@
-using SUISS.Core;
-using SUISSEngine;
+using IXBERO.Core;
+using IXBEROEngine;
 using UnityEngine;
 
 public class RequestRatingTriggerer : MonoBehaviour

@@ -1,4 +1,4 @@
-using SUISS.Core;
+using IXBERO.Core;
 using UnityEngine;
 
 public class TimedEventBuildingCollectableReward : TimedEventCollectableReward

@@ -1,5 +1,5 @@
-using SUISSEngine;
-using SUISSEngine.Ads;
+using IXBEROEngine;
+using IXBEROEngine.Ads;
 using UnityEngine;
 
 namespace TestAds
