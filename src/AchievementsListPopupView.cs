@@ -1,3 +1,4 @@
+using IXBERO.Core;
 using IXBEROEngine;
 using System;
 using System.Collections.Generic;

@@ -4,12 +4,12 @@ using IXBEROEngine;
 
 public static class CIGUtilities
 {
-    public static bool HasGold(Currencies currency)
+    public static bool HasGold(this Currencies currency)
     {
 		return currency.ContainsApproximate("Gold");
 	}
 
-    public static bool HasCash(Currencies currency)
+    public static bool HasCash(this Currencies currency)
     {
 		return currency.ContainsApproximate("Cash");
 	}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A trading building: the building popup offers its upgrade whenever it is below maximumLevel.
+/// </summary>
+public class CIGTradingCenter : CIGBuilding
+{
+}

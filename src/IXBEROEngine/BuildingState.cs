@@ -1,0 +1,9 @@
+namespace IXBEROEngine
+{
+	public enum BuildingState
+	{
+		Constructing,
+		Normal,
+		Demolishing
+	}
+}
