@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using IXBERO.Storage;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    // A player's session on the host's scenes, with its own save folder.
+    public class Play : IDisposable
+    {
+        public readonly Player Player = new Player();
+        public readonly string SaveDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        public Play(string scene = "LoadingScreen")
+        {
+            Start(scene);
+        }
+
+        void Start(string scene)
+        {
+            EngineRuntime.Reset();
+            EngineRuntime.DataPath = SaveDir;
+            Storage.Reset();
+            Scenes.Register();
+            Player.Start(scene);
+            Player.Wait(1);
+        }
+
+        /// <summary>Quits and starts again on the same save folder.</summary>
+        public void Restart()
+        {
+            EngineRuntime.Quit();
+            Start("LoadingScreen");
+        }
+
+        public T Get<T>() where T : Component => Player.Find<T>() ?? EngineRuntime.AllObjects.Select(o => o.GetComponent<T>()).First(c => c != null);
+
+        public string Show() => Player.Show();
+
+        public void Tap(string type, string method, params string[] args) => Player.Tap(type, method, args);
+
+        public void Dispose()
+        {
+            EngineRuntime.Reset();
+            Storage.Reset();
+            if (Directory.Exists(SaveDir)) Directory.Delete(SaveDir, true);
+        }
+    }
+}
