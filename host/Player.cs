@@ -27,6 +27,7 @@ namespace Host
             {
                 case "tap": Tap(args[0], args[1], args.Skip(2).ToArray()); return null;
                 case "click": Click(string.Join(" ", args)); return null;
+                case "type": FindObject(args[0]).GetComponent<UIInput>().value = string.Join(" ", args.Skip(1)); return null;
                 case "wait": Wait(float.Parse(args[0], CultureInfo.InvariantCulture)); return null;
                 case "back": Back(); return null;
                 case "show": return Show();
@@ -67,9 +68,14 @@ namespace Host
 
         public object Tap(string typeName, string methodName, params string[] args)
         {
+            // "Type@name" picks the one on the object of that name, "Type@2" the second active one.
+            var at = typeName.Split('@');
+            var n = 0;
+            var byIndex = at.Length > 1 && int.TryParse(at[1], out n);
             var target = EngineRuntime.AllObjects.Where(o => o.activeInHierarchy)
                 .SelectMany(o => o.GetComponents<Component>())
-                .FirstOrDefault(c => c != null && c.GetType().Name == typeName && IsOn(c));
+                .Where(c => c != null && c.GetType().Name == at[0] && IsOn(c) && (at.Length == 1 || byIndex || c.gameObject.name == at[1]))
+                .Skip(byIndex ? n - 1 : 0).FirstOrDefault();
             if (target == null) throw new ArgumentException("no active " + typeName);
             var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
@@ -101,16 +107,26 @@ namespace Host
         {
             var text = new StringBuilder();
             foreach (var view in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy)
-                         .Select(o => o.GetComponent<GUIView>()).Where(v => v != null))
+                         .Select(o => (Component)o.GetComponent<GUIView>() ?? o.GetComponent<MoreCashGoldPopupView>()).Where(v => v != null))
             {
                 text.AppendLine("[" + view.GetType().Name + "]");
                 foreach (var widget in view.GetComponentsInChildren<Component>(false))
                 {
-                    if (widget is GUIView && widget != view) continue;
+                    if (widget is GUIView && widget != view || widget is Behaviour b && !b.enabled) continue;
                     var line = Describe(widget);
                     if (line != null) text.AppendLine("  " + widget.gameObject.name + ": " + line);
                 }
             }
+            foreach (var source in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<AudioSource>()).Where(s => s != null))
+                text.AppendLine("audio " + source.gameObject.name + ": " + (source.mute ? "muted" : source.isPlaying ? "playing" : "stopped"));
+            foreach (var tile in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<IXBEROEngine.GridTile>()).Where(t => t != null && t.IsOnGrid))
+                text.AppendLine("tile " + tile.name + ": " + (tile.GetComponent<SpriteRenderer>()?.enabled == false ? "hidden" : "shown")
+                    + (tile is IXBEROEngine.UpgradableBuilding b && b.levelIcon != null && b.levelIcon.activeSelf ? ", level icon" : ""));
+            foreach (var o in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy && (o.GetComponent<TimedEventCollectableItem>() != null
+                || o.GetComponent<TimedEventMovingObject>() != null && o.GetComponent<SpriteRenderer>().enabled)))
+                text.AppendLine("event " + o.name + " at " + o.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture) + ", " + o.transform.position.y.ToString("0.0", CultureInfo.InvariantCulture));
+            foreach (var car in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<CIGFeedbackManager.VehicleWithMission>()).Where(c => c != null && c.Mission != null))
+                text.AppendLine("balloon " + car.Mission.MissionType + " on " + car.name);
             foreach (var pling in IconManager.RecentPlings) text.AppendLine("pling: " + pling);
             IconManager.RecentPlings.Clear();
             return text.ToString();
@@ -121,7 +137,9 @@ namespace Host
             if (widget is UILabel label) return "\"" + label.text + "\"";
             if (widget is UIButton button)
                 return "button " + button.normalSprite + (button.isEnabled ? "" : " (disabled)");
-            if (widget is UISprite sprite && !string.IsNullOrEmpty(sprite.spriteName)) return "sprite " + sprite.spriteName;
+            if (widget is UISprite sprite && !string.IsNullOrEmpty(sprite.spriteName)) return "sprite " + sprite.spriteName + (sprite.transform.localScale.x == 0 ? " (scaled to 0)" : "");
+            if (widget is UI2DSprite sprite2D && sprite2D.sprite2D != null) return "sprite " + sprite2D.sprite2D.name;
+            if (widget is UITexture texture && texture.mainTexture != null) return "texture " + texture.mainTexture.name;
             if (widget.GetType() == typeof(UIWidget)) return "shown";
             if (widget is UIProgressBar bar) return "bar " + bar.value.ToString("0.00", CultureInfo.InvariantCulture);
             return null;

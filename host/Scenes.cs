@@ -79,6 +79,7 @@ namespace Host
             go.GetComponent<SpriteRenderer>().sprite = Blank(name);
             var building = go.AddComponent<T>();
             building.nameKey = name;
+            (building.levelIcon = Prefab.Make("levelIcon", go.transform, typeof(SpriteRenderer))).SetActive(false);
             set(building);
             return go;
         }
@@ -93,7 +94,7 @@ namespace Host
                 Building<CIGCommercialBuilding>("bakery", b => { b.goldCost = 5; b.unlockLevel = 2; b.constructionTime = 30; b.jobs = 8; b.profit = 300; }),
                 Building<CIGCommunityBuilding>("school", b => { b.cashCost = 3000; b.unlockLevel = 2; b.constructionTime = 60; b.baseHappinessValue = 20; }),
                 Building<CIGDecoration>("park", b => { b.cashCost = 300; b.constructionTime = 5; b.baseHappinessValue = 5; b.checkForRoad = false; }),
-                Building<CIGDecoration>("christmas_tree", b => { b.goldCost = 50; b.unlockLevel = 99; b.constructionTime = 5; b.baseHappinessValue = 30; b.checkForRoad = false; }),
+                Building<CIGDecoration>("christmas_tree", b => { b.unlockLevel = 99; b.constructionTime = 5; b.baseHappinessValue = 30; b.checkForRoad = false; }),
                 Building<CIGTradingCenter>("trading_center", b => { b.cashCost = 8000; b.unlockLevel = 5; b.constructionTime = 120; }),
                 Building<CIGCurrencyExchangeOffice>("exchange_office", b =>
                 {
@@ -105,7 +106,7 @@ namespace Host
                         new CIGCurrencyExchangeOffice.ExchangeDeal(25, 60000),
                     };
                 }),
-            };
+            }.Concat(new[] { "road", "walkway", "river", "rail" }.Select(n => Prefab.Make(n, Prefab.Assets, typeof(SpriteRenderer), typeof(CIGRoad)))).ToList();
         }
 
         static CityIsland BuildIsland(GameObject go, List<GameObject> buildings)
@@ -137,7 +138,7 @@ namespace Host
             }
             Prefab.Make("expansion", go.transform, typeof(CIGExpansion));
             for (var i = 1; i <= 3; i++)
-                Prefab.Make("car" + i, go.transform, typeof(CIGFeedbackManager.VehicleWithMission));
+                Prefab.Make("car" + i, go.transform, typeof(CIGFeedbackManager.VehicleWithMission)).transform.localPosition = new Vector3(2 * i, i, 0);
             return island;
         }
 
@@ -156,6 +157,8 @@ namespace Host
                     TitleSingular = "achievement_" + key.ToLowerInvariant() + "_singular",
                     TitlePlural = "achievement_" + key.ToLowerInvariant() + "_plural",
                     Levels = targets.Select((t, i) => new AchievementLevel(t, new Currencies("Gold", i + 1))).ToList(),
+                    // Gifts are a campaign: while active, citizens carry only gift balloons (CIGBalloon).
+                    active = type != CIGEnums.AchievementType.CitizenGifts,
                 });
             }
             return list;
@@ -172,6 +175,11 @@ namespace Host
             var collections = Array.CreateInstance(collection.GetType(), 1);
             collections.SetValue(collection, 0);
             Prefab.Set(collectable, "_spriteCollections", collections);
+            // The host's island is 12 units wide: speeds in units per second; pooled items wait inactive.
+            item.GetComponent<SpriteRenderer>().sprite = Blank("present");
+            Prefab.Set(Prefab.Get(collectable, "_animation"), "_spriteRenderer", item.GetComponent<SpriteRenderer>());
+            Prefab.Set(collectable, "_newMovementspeed", new MinMaxRange(0.5f, 1.5f));
+            item.SetActive(false);
 
             var flyer = Prefab.Make("sleigh", Prefab.Assets, typeof(SpriteRenderer), typeof(Clickable), typeof(AudioSource), typeof(TimedEventMovingObject));
             var moving = flyer.GetComponent<TimedEventMovingObject>();
@@ -180,6 +188,9 @@ namespace Host
             Prefab.Set(moving, "_objectAudioSource", flyer.GetComponent<AudioSource>());
             Prefab.Set(moving, "_collectableItemPrefab", collectable);
             Prefab.Set(moving, "_randomAudioClips", new AudioClip[0]);
+            Prefab.Set(moving, "_clickSound", new AudioClip { length = 1f });
+            Prefab.Set(moving, "_movementSpeed", new Vector2(-2f, 0.5f));
+            flyer.GetComponent<SpriteRenderer>().sprite = Blank("sleigh");
 
             var christmas = ScriptableObject.CreateInstance<ChristmasEvent>();
             var atlas = Prefab.Make("EventAtlas", Prefab.Assets, typeof(UIAtlas)).GetComponent<UIAtlas>();
@@ -254,8 +265,9 @@ namespace Host
                 if (state is HUDState) fsm.startState = state;
                 if (state is RoadSelectionPopupState roads)
                 {
-                    var road = Prefab.Make("road", Prefab.Assets, typeof(SpriteRenderer), typeof(CIGRoad));
-                    roads.roadPrefab = roads.walkwayPrefab = roads.riverPrefab = roads.railPrefab = road;
+                    var prefabs = island.GetComponent<BuildingManager>();
+                    roads.roadPrefab = prefabs.GetBuilding("road"); roads.walkwayPrefab = prefabs.GetBuilding("walkway");
+                    roads.riverPrefab = prefabs.GetBuilding("river"); roads.railPrefab = prefabs.GetBuilding("rail");
                 }
             }
 
@@ -265,8 +277,11 @@ namespace Host
             Prefab.Set(starter, "_serializing", starter.gameObject.AddComponent<Serializing>());
             Prefab.Set(starter, "_hudState", fsm.GetComponentInChildren<HUDState>(true));
             Prefab.Set(starter, "_languageState", fsm.GetComponentInChildren<LanguagePopupState>(true));
+            var others = fsm.GetComponentInChildren<OtherGamesPopupState>(true);
+            ((Component)Prefab.Get(others, "Grid")).transform.SetParent(((OtherGamesPopupView)others.View).Scrollview.transform, false);
             var hudView = fsm.GetComponentInChildren<HUDView>(true);
             Prefab.Set(hudView, "_achievementManager", island.GetComponent<CIGAchievementManager>());
+            Prefab.Set(hudView, "_grid", island.GetComponent<IXBEROEngine.Grid>());
 
             var more = Prefab.Make("MoreCashGoldPopup", ui.transform, typeof(MoreCashGoldPopupState));
             var moreView = Prefab.Make("MoreCashGoldPopupView", more.transform, typeof(MoreCashGoldPopupView)).GetComponent<MoreCashGoldPopupView>();
@@ -285,6 +300,8 @@ namespace Host
                     {
                         var button = Prefab.Make("Achievement" + type, hud.Grid.transform, typeof(AchievementButton)).GetComponent<AchievementButton>();
                         button.Achievement = type;
+                        button.gameObject.AddComponent<UIButton>().normalSprite = "achievement_" + type.ToString().ToLowerInvariant();
+                        ((GameObject)Prefab.Get(button, "_mark")).AddComponent<UISprite>().spriteName = "mark";
                         return button;
                     }).ToArray();
                     hud.SaleIcon.gameObject.AddComponent<BoxCollider>();
@@ -294,6 +311,10 @@ namespace Host
                     var eventButton = ((Component)Prefab.Get(hud, "_timedEventButtonSprite")).transform;
                     foreach (var name in new[] { "_timedEventButton", "_timedEventTimerLabel", "_timedEventExclamation" })
                         ((Component)Prefab.Get(hud, name)).transform.SetParent(eventButton, false);
+                    var exclamation = (TweenScale)Prefab.Get(hud, "_timedEventExclamation");
+                    exclamation.from = Vector3.zero;
+                    exclamation.gameObject.AddComponent<UISprite>().spriteName = "exclamation";
+                    exclamation.gameObject.SetActive(false);
                     hud.TutorialButtons = new[] { Prefab.Make("ShopButton", hud.transform, typeof(UIWidget)).GetComponent<UIWidget>() };
                     break;
                 case AchievementPopupView popup:
@@ -302,14 +323,44 @@ namespace Host
                         atlas.spriteList.Add(new UISpriteData { name = "achievement_" + type.ToString().ToLowerInvariant(), width = 64, height = 64 });
                     popup.IconSprite.atlas = atlas;
                     break;
+                case ShopPopupView menu:
+                    foreach (var tab in new[] { "Residential", "Commercial", "Community", "Decorations", "Currencies" })
+                        Prefab.Make(tab, menu.transform, typeof(UIButton)).GetComponent<UIButton>().normalSprite = "shop_" + tab.ToLowerInvariant();
+                    menu._saleIcon.spriteName = "sale";
+                    break;
+                case LevelUpPopupView levelUp:
+                    // Each building's icon and label sit in a slot that PrepareIcon shows or hides.
+                    for (var i = 1; i <= 2; i++)
+                    {
+                        var slot = Prefab.Make("Building" + i, levelUp.transform).transform;
+                        ((Component)Prefab.Get(levelUp, "_buildingIcon" + i)).transform.SetParent(slot, false);
+                        ((Component)Prefab.Get(levelUp, "_buildingLabel" + i)).transform.SetParent(slot, false);
+                    }
+                    break;
+                case TimedEventProgressPopupView progress:
+                    var step = (TimedEventRewardStep)((GameObject)Prefab.Get(progress, "_rewardStepPrefab")).GetComponent(typeof(TimedEventRewardStep));
+                    ((UIButton)Prefab.Get(progress, "_collectSpecialBuildingButton")).normalSprite = "collect";
+                    ((GameObject)Prefab.Get(step, "_rewardCollectedSprite")).AddComponent<UISprite>().spriteName = "collected";
+                    ((GameObject)Prefab.Get(progress, "_buildingCollectedSprite")).AddComponent<UISprite>().spriteName = "collected";
+                    break;
                 case ShopItemsPopupView shop:
                     shop.RecyclerView.scrollView = Prefab.Make("ScrollView", shop.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIScrollView>();
                     shop.RecyclerView.itemPrefab = Prefab.Make("ShopItem", Prefab.Assets, typeof(ShopItem));
                     break;
+                case CurrencyExchangeOfficePopupView exchange:
+                    exchange.ExchangeCurrencyButtonPrefab.GetComponent<ExchangeButton>().LockedSprite.AddComponent<UISprite>().spriteName = "locked";
+                    break;
+                case OtherGamesPopupView others:
+                    others.Scrollview.gameObject.AddComponent<UIPanel>();
+                    break;
                 case LanguagePopupView languages:
                     var grid = Prefab.Make("Grid", languages.transform, typeof(UIGridPivot));
                     foreach (var language in Language.All)
-                        Prefab.Make(language.Name, grid.transform, typeof(LanguageItem)).GetComponent<LanguageItem>().language = language.Name;
+                    {
+                        var item = Prefab.Make(language.Name, grid.transform, typeof(LanguageItem), typeof(UISprite));
+                        item.GetComponent<LanguageItem>().language = language.Name;
+                        item.GetComponent<UISprite>().spriteName = language.FlagSprite;
+                    }
                     break;
             }
         }

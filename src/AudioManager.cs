@@ -13,7 +13,6 @@ public class AudioManager : SingletonMonobehaviour<AudioManager>
 	[SerializeField]
 	private AudioSource _sfxSource;
 
-	private bool _sfxEnabled = true;
 	private Coroutine _fadeLoop;
 
 	#region Public API
@@ -32,7 +31,7 @@ public class AudioManager : SingletonMonobehaviour<AudioManager>
 
 	public void EnableSFX(bool enabled)
 	{
-		_sfxEnabled = enabled;
+		_sfxSource.mute = !enabled;
 		if (!enabled)
 		{
 			_sfxSource.Stop();
@@ -41,7 +40,7 @@ public class AudioManager : SingletonMonobehaviour<AudioManager>
 
 	public void PlayClip(AudioClip clip)
 	{
-		if (_sfxEnabled && clip != null)
+		if (!_sfxSource.mute && clip != null)
 		{
 			_sfxSource.clip = clip;
 			_sfxSource.Play();

@@ -60,7 +60,12 @@ public class BuildingPopupState : PopupBaseState
     public void SpeedupVideo()
     {
         CIGBuilding building = _building;
-        Singleton<CrashWatchingVideoManager>.Instance.ShowVideo(success => Finish(success, building));
+        Singleton<CrashWatchingVideoManager>.Instance.ShowVideo(success =>
+        {
+            if (success)
+                Singleton<IXBEROEngine.Ads.VideoRewards2Manager>.Instance.VideoRewardGiven();
+            Finish(success, building);
+        });
     }
 
     #endregion

@@ -96,14 +96,10 @@ public class CityIsland : IsometricIsland
 		GridTile road = Create(prefab).GetComponent<GridTile>();
 		int u = -1, v = -1;
 		bool found = false;
-		foreach (GridTile tile in grid.Tiles)
+		for (int i = grid.Tiles.Count - 1; i >= 0 && !found; i--)
 		{
-			CIGBuilding building = tile as CIGBuilding;
-			if (building != null && building.checkForRoad && !building.CheckForRoad() && grid.FindFree(1, 1, building, out u, out v))
-			{
-				found = true;
-				break;
-			}
+			CIGBuilding building = grid.Tiles[i] as CIGBuilding;
+			found = building != null && building.checkForRoad && !building.CheckForRoad() && grid.FindFree(1, 1, building, out u, out v);
 		}
 		if (!found && !FindSpot(road, null, out u, out v))
 		{

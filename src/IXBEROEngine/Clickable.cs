@@ -3,24 +3,24 @@ using UnityEngine;
 
 namespace IXBEROEngine
 {
-    /// <summary>
-    /// Raises OnClickEvent with its gameObject when the object is tapped.
-    /// </summary>
-    public class Clickable : MonoBehaviour
-    {
-        public event Action<GameObject> OnClickEvent;
+	/// <summary>
+	/// Raises OnClickEvent with its gameObject when the object is tapped.
+	/// </summary>
+	public class Clickable : MonoBehaviour
+	{
+		public event Action<GameObject> OnClickEvent;
 
-        private void FireClickEvent()
-        {
-            if (OnClickEvent != null)
-            {
-                OnClickEvent(gameObject);
-            }
-        }
+		private void FireClickEvent()
+		{
+			if (OnClickEvent != null)
+			{
+				OnClickEvent(gameObject);
+			}
+		}
 
-        private void OnMouseUpAsButton()
-        {
-            FireClickEvent();
-        }
-    }
+		private void OnMouseUpAsButton()
+		{
+			FireClickEvent();
+		}
+	}
 }

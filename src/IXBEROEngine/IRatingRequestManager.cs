@@ -1,10 +1,10 @@
 namespace IXBEROEngine
 {
-    public interface IRatingRequestManager
-    {
-        /// <summary>
-        /// Something worth asking for a rating happened; the manager decides whether to ask.
-        /// </summary>
-        void NotifyInterestingEvent();
-    }
+	public interface IRatingRequestManager
+	{
+		/// <summary>
+		/// Something worth asking for a rating happened; the manager decides whether to ask.
+		/// </summary>
+		void NotifyInterestingEvent();
+	}
 }

@@ -3,30 +3,30 @@ using IXBERO.Storage;
 
 namespace IXBEROEngine
 {
-    /// <summary>
-    /// Orders paid but not yet processed (order id to product id), kept in Forever storage.
-    /// </summary>
-    public static class PurchaseDatabase
-    {
-        private const string StorageKey = "PurchaseDatabase";
+	/// <summary>
+	/// Orders paid but not yet processed (order id to product id), kept in Forever storage.
+	/// </summary>
+	public static class PurchaseDatabase
+	{
+		private const string StorageKey = "PurchaseDatabase";
 
-        #region Public API
+		#region Public API
 
-        public static void AddPurchase(string orderId, string productId)
-        {
-            UnprocessedPurchases[orderId] = productId;
-        }
+		public static void AddPurchase(string orderId, string productId)
+		{
+			UnprocessedPurchases[orderId] = productId;
+		}
 
-        public static void RemovePurchase(string orderId)
-        {
-            UnprocessedPurchases.Remove(orderId);
-        }
+		public static void RemovePurchase(string orderId)
+		{
+			UnprocessedPurchases.Remove(orderId);
+		}
 
-        #endregion
+		#endregion
 
-        private static Dictionary<string, object> UnprocessedPurchases
-        {
-            get { return Storage.Get(StorageLifecycle.Forever).GetDictionary(StorageKey); }
-        }
-    }
+		private static Dictionary<string, object> UnprocessedPurchases
+		{
+			get { return Storage.Get(StorageLifecycle.Forever).GetDictionary(StorageKey); }
+		}
+	}
 }

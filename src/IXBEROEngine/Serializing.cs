@@ -6,64 +6,80 @@ using UnityEngine;
 
 namespace IXBEROEngine
 {
-    /// <summary>
-    /// Keeps its object's values in Game storage under its key (the object's name unless set).
-    /// On Start it sends OnDeserialize(values) and then OnDeserialized() to the object's
-    /// components, with an empty dictionary when nothing was saved. Serialize sends
-    /// OnSerialize(values) and stores what they filled in.
-    /// </summary>
-    public class Serializing : MonoBehaviour
-    {
-        private const string StorageKey = "Serializing";
+	/// <summary>
+	/// Keeps its object's values in Game storage under its key (the object's name unless set).
+	/// On Start it sends OnDeserialize(values) and then OnDeserialized() to the object's
+	/// components, with an empty dictionary when nothing was saved. Serialize sends
+	/// OnSerialize(values) and stores what they filled in.
+	/// </summary>
+	public class Serializing : MonoBehaviour
+	{
+		private const string StorageKey = "Serializing";
 
-        [SerializeField]
-        private string _key;
+		[SerializeField]
+		private string _key;
 
-        private string Key
-        {
-            get { return string.IsNullOrEmpty(_key) ? gameObject.name : _key; }
-        }
+		private bool _loading;
 
-        private void Start()
-        {
-            object stored;
-            Dictionary<string, object> values = Storage.Get(StorageLifecycle.Game).GetDictionary(StorageKey).TryGetValue(Key, out stored)
-                ? (Dictionary<string, object>)stored
-                : new Dictionary<string, object>();
-            Send("OnDeserialize", values);
-            Send("OnDeserialized");
-        }
+		private bool _serializeAfterLoading;
 
-        #region Public API
+		private string Key
+		{
+			get { return string.IsNullOrEmpty(_key) ? gameObject.name : _key; }
+		}
 
-        public void Serialize()
-        {
-            Dictionary<string, object> values = new Dictionary<string, object>();
-            Send("OnSerialize", values);
-            Storage.Get(StorageLifecycle.Game).GetDictionary(StorageKey)[Key] = values;
-        }
+		private void Start()
+		{
+			object stored;
+			Dictionary<string, object> values = Storage.Get(StorageLifecycle.Game).GetDictionary(StorageKey).TryGetValue(Key, out stored)
+				? (Dictionary<string, object>)stored
+				: new Dictionary<string, object>();
+			_loading = true;
+			Send("OnDeserialize", values);
+			Send("OnDeserialized");
+			_loading = false;
+			if (_serializeAfterLoading)
+			{
+				Serialize();
+			}
+		}
 
-        #endregion
+		#region Public API
 
-        private void Send(string methodName, params object[] arguments)
-        {
-            Type[] types = Array.ConvertAll(arguments, argument => argument.GetType());
-            foreach (MonoBehaviour component in GetComponentsInChildren<MonoBehaviour>(true))
-            {
-                if (component.gameObject != gameObject)
-                {
-                    continue;
-                }
-                for (Type type = component.GetType(); type != null; type = type.BaseType)
-                {
-                    MethodInfo method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, types, null);
-                    if (method != null)
-                    {
-                        method.Invoke(component, arguments);
-                        break;
-                    }
-                }
-            }
-        }
-    }
+		/// <summary>Asked for while loading, it runs once OnDeserialized is done.</summary>
+		public void Serialize()
+		{
+			if (_loading)
+			{
+				_serializeAfterLoading = true;
+				return;
+			}
+			Dictionary<string, object> values = new Dictionary<string, object>();
+			Send("OnSerialize", values);
+			Storage.Get(StorageLifecycle.Game).GetDictionary(StorageKey)[Key] = values;
+		}
+
+		#endregion
+
+		private void Send(string methodName, params object[] arguments)
+		{
+			Type[] types = Array.ConvertAll(arguments, argument => argument.GetType());
+			foreach (MonoBehaviour component in GetComponentsInChildren<MonoBehaviour>(true))
+			{
+				if (component.gameObject != gameObject)
+				{
+					continue;
+				}
+				for (Type type = component.GetType(); type != null; type = type.BaseType)
+				{
+					MethodInfo method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, types, null);
+					if (method != null)
+					{
+						method.Invoke(component, arguments);
+						break;
+					}
+				}
+			}
+		}
+	}
 }

@@ -125,8 +125,8 @@ public class Object
 			result = l;
 			return true;
 		}
-		if (!t.IsDefined(typeof(SerializableAttribute), false) || typeof(Delegate).IsAssignableFrom(t) || t.GetConstructor(Type.EmptyTypes) == null) return false;
-		result = Activator.CreateInstance(t);
+		if (!t.IsDefined(typeof(SerializableAttribute), false) || typeof(Delegate).IsAssignableFrom(t)) return false;
+		result = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		for (Type bt = t; bt != typeof(object); bt = bt.BaseType)
 			foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if (Serialized(f) && CopyValue(f.GetValue(v), map, depth + 1, out object e)) f.SetValue(result, e);

@@ -1,20 +1,20 @@
 namespace IXBEROEngine.Ads
 {
-    /// <summary>
-    /// A source of reward videos; it reports to its IVideoManager.
-    /// </summary>
-    public interface IVideoProvider
-    {
-        void Init();
+	/// <summary>
+	/// A source of reward videos; it reports to its IVideoManager.
+	/// </summary>
+	public interface IVideoProvider
+	{
+		void Init();
 
-        int VideoWeight();
+		int VideoWeight();
 
-        bool IsVideoAvailable();
+		bool IsVideoAvailable();
 
-        string VideoRewardCurrency();
+		string VideoRewardCurrency();
 
-        void ShowVideo();
+		void ShowVideo();
 
-        void SetVideoManager(IVideoManager manager);
-    }
+		void SetVideoManager(IVideoManager manager);
+	}
 }
