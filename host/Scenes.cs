@@ -346,6 +346,7 @@ namespace Host
                 case ShopItemsPopupView shop:
                     shop.RecyclerView.scrollView = Prefab.Make("ScrollView", shop.transform, typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIScrollView>();
                     shop.RecyclerView.itemPrefab = Prefab.Make("ShopItem", Prefab.Assets, typeof(ShopItem));
+                    shop.LoadingLabel.AddComponent<UILabel>().text = Localization.Get("social_loading");
                     break;
                 case CurrencyExchangeOfficePopupView exchange:
                     exchange.ExchangeCurrencyButtonPrefab.GetComponent<ExchangeButton>().LockedSprite.AddComponent<UISprite>().spriteName = "locked";

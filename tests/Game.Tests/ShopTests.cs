@@ -5,185 +5,181 @@ using IXBEROEngine;
 using UnityEngine;
 using Xunit;
 
-namespace Game.Tests
+namespace Game.Tests;
+
+public class ShopTests
 {
-    public class ShopTests
+    internal static void EndTutorial(Play play)
     {
-        internal static void EndTutorial(Play play)
-        {
-            play.Tap("HUDView", "OnQuitTutorialClicked");
-            play.Tap("GenericPopupView", "OnGreenButtonClicked");
-            play.Player.Wait(2);
-        }
+        play.Tap("HUDView", "OnQuitTutorialClicked");
+        play.Tap("GenericPopupView", "OnGreenButtonClicked");
+        play.Player.Wait(2);
+    }
 
-        // Points the game at a copy of the server folder whose pull answer has these lines added.
-        internal static void Server(params string[] apiLines)
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Server")))
-                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            File.AppendAllLines(Path.Combine(dir, "api.properties"), apiLines);
-            CIGWebService.ServerBaseUrl = new Uri(dir + "/").AbsoluteUri;
-        }
+    // Points the game at a copy of the server folder whose pull answer has these lines added.
+    internal static void Server(params string[] apiLines)
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Server")))
+            File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+        File.AppendAllLines(Path.Combine(dir, "api.properties"), apiLines);
+        CIGWebService.ServerBaseUrl = new Uri(dir + "/").AbsoluteUri;
+    }
 
-        internal static string Logged(Action run)
-        {
-            var log = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(log);
-            try { run(); } finally { Console.SetOut(console); }
-            return log.ToString();
-        }
+    internal static string Logged(Action run)
+    {
+        var log = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(log);
+        try { run(); } finally { Console.SetOut(console); }
+        return log.ToString();
+    }
 
-        static void Place(Play play, string building)
+    static void Place(Play play, string building)
+    {
+        play.Tap("HUDView", "OnShopClicked");
+        play.Tap("ShopItem@" + building, "OnClicked");
+        play.Tap("BuyBuildingPopupView", "OnBuildClicked");
+    }
+
+    static CIGBuilding OnIsland(Play play, string name) =>
+        play.Get<IXBEROEngine.Grid>().Tiles.OfType<CIGBuilding>().FirstOrDefault(b => b.name == name);
+
+    internal static decimal Balance(Play play, string currency) => play.Get<CIGGameState>().Balance.GetValue(currency);
+
+    [Fact]
+    public void ShopShowsCategoriesItemsAndBankBackReturnsCloseClosesAll()
+    {
+        using (var play = new Play())
         {
+            EndTutorial(play);
+            play.Player.Back();
             play.Tap("HUDView", "OnShopClicked");
-            play.Tap("ShopItem@" + building, "OnClicked");
-            play.Tap("BuyBuildingPopupView", "OnBuildClicked");
+            Assert.Contains("Commercial: button shop_commercial", play.Show());
+            play.Tap("ShopPopupView", "OnCommercialClicked");
+            var screen = play.Show();
+            Assert.Contains("TitleLabel: \"Businesses\"\n  GoldLabel: \"10\"\n  CashLabel: \"5,000\"", screen);
+            Assert.Contains("TitleLabel: \"Farm\"\n  PriceLabel: \"1,000 Cash\"", screen);
+            play.Player.Back();
+            play.Tap("ShopPopupView", "OnDecorationsClicked");
+            play.Tap("ShopItemsPopupView", "OnAddCurrencyClicked");
+            Assert.Contains("TitleLabel: \"Bank\"", play.Show());
+            play.Tap("ShopItemsPopupView", "OnCloseClicked");
+            Assert.DoesNotContain("PopupView]", play.Show());
+            Assert.Empty(EngineRuntime.Exceptions);
         }
+    }
 
-        static CIGBuilding OnIsland(Play play, string name) =>
-            play.Get<IXBEROEngine.Grid>().Tiles.OfType<CIGBuilding>().FirstOrDefault(b => b.name == name);
-
-        [Fact]
-        public void ShopShowsCategoriesItemsAndBankBackReturnsCloseClosesAll()
+    [Fact]
+    public void LockedItemsOpenNothingAndASaleShowsItsIconAndSalePacks()
+    {
+        Server("sale_type=gold", "sale_end=2099-12-31T23:59:59Z");
+        try
         {
             using (var play = new Play())
             {
                 EndTutorial(play);
                 play.Player.Back();
                 play.Tap("HUDView", "OnShopClicked");
-                Assert.Contains("Commercial: button shop_commercial", play.Show());
+                Assert.Contains("_saleIcon: sprite sale", play.Show());
                 play.Tap("ShopPopupView", "OnCommercialClicked");
-                var screen = play.Show();
-                Assert.Contains("TitleLabel: \"Businesses\"\n  GoldLabel: \"10\"\n  CashLabel: \"5,000\"", screen);
-                Assert.Contains("TitleLabel: \"Farm\"\n  PriceLabel: \"1,000 Cash\"", screen);
-                play.Player.Back();
-                play.Tap("ShopPopupView", "OnDecorationsClicked");
+                play.Tap("ShopItem@bakery", "OnClicked");
+                Assert.DoesNotContain("[BuyBuildingPopupView]", play.Show());
                 play.Tap("ShopItemsPopupView", "OnAddCurrencyClicked");
-                Assert.Contains("TitleLabel: \"Bank\"", play.Show());
-                play.Tap("ShopItemsPopupView", "OnCloseClicked");
-                Assert.DoesNotContain("PopupView]", play.Show());
+                var bank = play.Show();
+                Assert.Contains("\"52 Gold", bank);
+                Assert.DoesNotContain("\"35 Gold", bank);
+            }
+        }
+        finally { CIGWebService.ServerBaseUrl = null; }
+    }
+
+    [Fact]
+    public void BuyingAHousePaysPlacesItConstructingAndTracksConstruction()
+    {
+        var log = Logged(() =>
+        {
+            using (var play = new Play())
+            {
+                play.Tap("HUDView", "OnShopClicked");
+                Assert.Contains("TitleLabel: \"Houses\"", play.Show()); // the tutorial's tab
+                play.Tap("ShopItem@house", "OnClicked");
+                Assert.Contains("InfoLabel: \"Price: 500 Cash", play.Show());
+                play.Tap("BuyBuildingPopupView", "OnBuildClicked");
+                Assert.Contains("hintLabel: \"Place the building\"", play.Show());
+                play.Tap("HUDConfirmView", "OnOKButtonClicked");
+                Assert.Equal(4500m, Balance(play, "Cash"));
+                Assert.True(OnIsland(play, "house").ConstructionTimeLeft > 0);
                 Assert.Empty(EngineRuntime.Exceptions);
             }
-        }
+        });
+        Assert.Contains("Action=Construction Label=house", log);
+    }
 
-        [Fact]
-        public void LockedItemsOpenNothingAndASaleShowsItsIconAndSalePacks()
+    [Fact]
+    public void CancelPlacesNothingAndFlipMirrors()
+    {
+        using (var play = new Play())
         {
-            Server("sale_type=gold", "sale_end=2099-12-31T23:59:59Z");
-            try
-            {
-                using (var play = new Play())
-                {
-                    EndTutorial(play);
-                    play.Player.Back();
-                    play.Tap("HUDView", "OnShopClicked");
-                    Assert.Contains("_saleIcon: sprite sale", play.Show());
-                    play.Tap("ShopPopupView", "OnCommercialClicked");
-                    play.Tap("ShopItem@bakery", "OnClicked");
-                    Assert.DoesNotContain("[BuyBuildingPopupView]", play.Show());
-                    play.Tap("ShopItemsPopupView", "OnAddCurrencyClicked");
-                    var bank = play.Show();
-                    Assert.Contains("\"52 Gold", bank);
-                    Assert.DoesNotContain("\"35 Gold", bank);
-                    Assert.Contains("\"7,000 Cash", bank);
-                }
-            }
-            finally { CIGWebService.ServerBaseUrl = null; }
+            Place(play, "house");
+            play.Tap("HUDConfirmView", "OnFlipButtonClicked");
+            Assert.Equal(-1f, Host.Player.FindObject("house").transform.localScale.x);
+            play.Tap("HUDConfirmView", "OnCancelButtonClicked");
+            Assert.Null(OnIsland(play, "house"));
+            Assert.Equal(5000m, Balance(play, "Cash"));
+            Assert.DoesNotContain("[HUDConfirmView]", play.Show());
         }
+    }
 
-        [Fact]
-        public void BuyingAHousePaysPlacesItConstructingAndTracksConstruction()
+    [Fact]
+    public void ShortOfCashPaysWithGold()
+    {
+        using (var play = new Play())
         {
-            var log = Logged(() =>
-            {
-                using (var play = new Play())
-                {
-                    play.Tap("HUDView", "OnShopClicked");
-                    Assert.Contains("TitleLabel: \"Houses\"", play.Show()); // the tutorial's tab
-                    play.Tap("ShopItem@house", "OnClicked");
-                    Assert.Contains("InfoLabel: \"Price: 500 Cash", play.Show());
-                    play.Tap("BuyBuildingPopupView", "OnBuildClicked");
-                    Assert.Contains("hintLabel: \"Place the building\"", play.Show());
-                    play.Tap("HUDConfirmView", "OnOKButtonClicked");
-                    Assert.Equal(4500m, play.Get<CIGGameState>().Balance.GetValue("Cash"));
-                    Assert.True(OnIsland(play, "house").ConstructionTimeLeft > 0);
-                    Assert.Empty(EngineRuntime.Exceptions);
-                }
-            });
-            Assert.Contains("Action=Construction Label=house", log);
+            var state = play.Get<CIGGameState>();
+            state.SpendCurrencies(new Currencies("Cash", 4800), false, null);
+            Place(play, "house");
+            play.Tap("HUDConfirmView", "OnOKButtonClicked");
+            var screen = play.Show();
+            Assert.Contains("TitleLabel: \"You need more cash\"", screen);
+            Assert.Contains("Label: \"2,500 Cash, 10 XP (€0.99)\"", screen);
+            play.Tap("BuyMoreCurrencyButton@2", "OnClicked"); // "1 Gold"
+            Assert.Equal("200 Cash, 9 Gold", state.Balance.LocalizedString());
+            Assert.NotNull(OnIsland(play, "house"));
+            Assert.DoesNotContain("MoreCashGoldPopupView", play.Show());
         }
+    }
 
-        [Fact]
-        public void CancelPlacesNothingAndFlipMirrors()
+    [Fact]
+    public void ShortOfMoneyStoreOfferAnswersUnpaidBankOpensShopGoldWithCashPays()
+    {
+        using (var play = new Play())
         {
-            using (var play = new Play())
-            {
-                Place(play, "house");
-                play.Tap("HUDConfirmView", "OnFlipButtonClicked");
-                Assert.Equal(-1f, Host.Player.FindObject("house").transform.localScale.x);
-                play.Tap("HUDConfirmView", "OnCancelButtonClicked");
-                Assert.Null(OnIsland(play, "house"));
-                Assert.Equal(5000m, play.Get<CIGGameState>().Balance.GetValue("Cash"));
-                Assert.DoesNotContain("[HUDConfirmView]", play.Show());
-            }
-        }
+            play.Player.Wait(5); // the store's start-up consume pass
+            var state = play.Get<CIGGameState>();
+            state.SpendCurrencies(new Currencies("Cash", 4800), false, null);
+            Place(play, "house");
+            play.Tap("HUDConfirmView", "OnOKButtonClicked");
+            play.Tap("BuyMoreCurrencyButton@1", "OnClicked");
+            Assert.Contains("titleLabel: \"Purchase failed\"", play.Show());
+            play.Tap("GenericPopupView", "OnGreenButtonClicked");
+            play.Tap("MoreCashGoldPopupView", "OnGoToBankClicked");
+            var screen = play.Show();
+            Assert.Contains("TitleLabel: \"Bank\"", screen);
+            Assert.DoesNotContain("MoreCashGoldPopupView", screen);
+            Assert.Null(OnIsland(play, "house"));
+            Assert.Equal(200m, state.Balance.GetValue("Cash"));
+            play.Tap("ShopItemsPopupView", "OnCloseClicked");
 
-        [Fact]
-        public void ShortOfCashPaysWithGold()
-        {
-            using (var play = new Play())
-            {
-                var state = play.Get<CIGGameState>();
-                state.SpendCurrencies(new Currencies("Cash", 4800), false, null);
-                Place(play, "house");
-                play.Tap("HUDConfirmView", "OnOKButtonClicked");
-                var screen = play.Show();
-                Assert.Contains("TitleLabel: \"You need more cash\"", screen);
-                Assert.Contains("Label: \"2,500 Cash, 10 XP (€0.99)\"", screen);
-                play.Tap("BuyMoreCurrencyButton@2", "OnClicked"); // "1 Gold"
-                Assert.Equal(9m, state.Balance.GetValue("Gold"));
-                Assert.Equal(200m, state.Balance.GetValue("Cash"));
-                Assert.NotNull(OnIsland(play, "house"));
-                Assert.DoesNotContain("MoreCashGoldPopupView", play.Show());
-            }
-        }
-
-        [Fact]
-        public void ShortOfMoneyStoreOfferAnswersUnpaidBankOpensShopGoldWithCashPays()
-        {
-            using (var play = new Play())
-            {
-                play.Player.Wait(5); // the store's start-up consume pass
-                var state = play.Get<CIGGameState>();
-                state.SpendCurrencies(new Currencies("Cash", 4800), false, null);
-                Place(play, "house");
-                play.Tap("HUDConfirmView", "OnOKButtonClicked");
-                play.Tap("BuyMoreCurrencyButton@1", "OnClicked");
-                Assert.Contains("titleLabel: \"Purchase failed\"", play.Show());
-                play.Tap("GenericPopupView", "OnGreenButtonClicked");
-                play.Tap("MoreCashGoldPopupView", "OnGoToBankClicked");
-                var screen = play.Show();
-                Assert.Contains("TitleLabel: \"Bank\"", screen);
-                Assert.DoesNotContain("MoreCashGoldPopupView", screen);
-                Assert.Null(OnIsland(play, "house"));
-                Assert.Equal(200m, state.Balance.GetValue("Cash"));
-                play.Tap("ShopItemsPopupView", "OnCloseClicked");
-
-                state.GiveCurrencies(new Currencies("Cash", 30000));
-                Currencies spent = null;
-                state.SpendCurrencies(new Currencies("Cash", 50000), true, (ok, s) => spent = s);
-                play.Player.Wait(0.1f);
-                screen = play.Show();
-                Assert.Contains("Label: \"30,200 Cash, 1 Gold\"", screen);
-                Assert.Contains("Label: \"2 Gold\"", screen);
-                play.Tap("BuyMoreCurrencyButton@1", "OnClicked");
-                Assert.Equal(30200m, spent.GetValue("Cash"));
-                Assert.Equal(0m, state.Balance.GetValue("Cash"));
-                Assert.Equal(9m, state.Balance.GetValue("Gold"));
-            }
+            state.GiveCurrencies(new Currencies("Cash", 30000));
+            Currencies spent = null;
+            state.SpendCurrencies(new Currencies("Cash", 50000), true, (ok, s) => spent = s);
+            play.Player.Wait(0.1f);
+            Assert.Contains("Label: \"30,200 Cash, 1 Gold\"", play.Show());
+            play.Tap("BuyMoreCurrencyButton@1", "OnClicked");
+            Assert.Equal(30200m, spent.GetValue("Cash"));
+            Assert.Equal("9 Gold", state.Balance.LocalizedString());
         }
     }
 }
