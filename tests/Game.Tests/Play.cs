@@ -16,8 +16,12 @@ namespace Game.Tests
         public readonly Player Player = new Player();
         public readonly string SaveDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-        public Play(string scene = "LoadingScreen")
+        readonly bool events;
+
+        /// <summary>A new player; the special events setting starts off unless asked, so the date the tests run on doesn't matter.</summary>
+        public Play(string scene = "LoadingScreen", bool events = false)
         {
+            this.events = events;
             Start(scene);
         }
 
@@ -26,6 +30,8 @@ namespace Game.Tests
             EngineRuntime.Reset();
             EngineRuntime.DataPath = SaveDir;
             Storage.Reset();
+            var settings = Storage.Get(StorageLifecycle.Player).Root;
+            if (!settings.ContainsKey("TimedEventsEnabled")) settings["TimedEventsEnabled"] = events;
             Scenes.Register();
             Player.Start(scene);
             Player.Wait(1);

@@ -25,7 +25,7 @@ namespace Game.Tests
         [Fact]
         public void TogglesTurnButtonsAndAudioAndAreRememberedOnNextStart()
         {
-            using (var play = new Play())
+            using (var play = new Play(events: true))
             {
                 play.Tap("HUDView", "OnSettingsClicked");
                 var screen = play.Show();
@@ -62,7 +62,7 @@ namespace Game.Tests
         [Fact]
         public void EventsToggleClosesPopupAndReloadsThroughLoadingScreen()
         {
-            using (var play = new Play())
+            using (var play = new Play(events: true))
             {
                 play.Tap("HUDView", "OnSettingsClicked");
                 play.Tap("SettingsPopupView", "OnEventsClicked");
