@@ -16,11 +16,6 @@ public class CIGResidentialBuilding : CIGBuilding
 	private float _moveInTimer;
 
 	#region Public API
-	public int People
-	{
-		get { return _people; }
-	}
-
 	public int Capacity
 	{
 		get { return CapacityAtLevel(CurrentLevel); }

@@ -47,11 +47,6 @@ public class HUDConfirmState : State
         UpdateView();
     }
 
-    public void SetHint(string hint)
-    {
-        _hint = hint;
-        UpdateView();
-    }
 
     public void OKClicked()
     {

@@ -12,7 +12,6 @@ public class State : MonoBehaviour
 
     #region Public API
 
-    public bool IsInState { get { return _isInState; } }
 
     public virtual void Init()
     {

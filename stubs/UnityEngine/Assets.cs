@@ -62,7 +62,6 @@ public class AudioSource : Behaviour
 	public bool isPlaying => playing && (loop || clip == null || EngineRuntime.unscaledTime < started + clip.length);
 	public void Play() { playing = true; started = EngineRuntime.unscaledTime; }
 	public void Stop() => playing = false;
-	public void PlayOneShot(AudioClip c) { }
 }
 
 public class ParticleSystem : Component

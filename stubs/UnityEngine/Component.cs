@@ -85,7 +85,6 @@ public class MonoBehaviour : Behaviour
 	public void StopCoroutine(Coroutine routine) { if (routine != null) EngineRuntime.Stop(routine); }
 	public void StopCoroutine(IEnumerator routine) => EngineRuntime.coroutines.FindAll(c => c.owner == this && c.root == routine).ForEach(EngineRuntime.Stop);
 	public void StopCoroutine(string methodName) => EngineRuntime.StopCoroutines(this, methodName);
-	public void StopAllCoroutines() => EngineRuntime.StopCoroutines(this, null);
 
 	public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
 	public void InvokeRepeating(string methodName, float time, float repeatRate) =>

@@ -54,7 +54,6 @@ public static class Time
 	public static float realtimeSinceStartup => (float)EngineRuntime.unscaledTime;
 	public static float timeSinceLevelLoad => (float)(EngineRuntime.time - EngineRuntime.levelLoadTime);
 	public static float timeScale { get => EngineRuntime.timeScale; set => EngineRuntime.timeScale = value; }
-	public static int frameCount => EngineRuntime.frame;
 }
 
 public static class Random
@@ -67,7 +66,6 @@ public static class Random
 public static class Debug
 {
 	public static void Log(object message) => Console.Out.WriteLine(message);
-	public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 	public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
 	public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
 	public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);

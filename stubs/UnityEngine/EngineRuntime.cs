@@ -28,7 +28,6 @@ public static class EngineRuntime
 	public static bool HasQuit { get; private set; }
 	public static readonly List<Exception> Exceptions = new List<Exception>();
 	public static IEnumerable<GameObject> AllObjects => objects.FindAll(g => !g.destroyed);
-	public static IEnumerable<GameObject> Roots => objects.FindAll(g => !g.destroyed && g.transform.parentT == null);
 
 	public static void RegisterScene(string name, Action build) => scenes[name] = build;
 	public static void LoadScene(string name) => pendingScene = Registered(name);

@@ -108,5 +108,4 @@ public sealed class GameObject : Object
 	}
 
 	public static GameObject[] FindGameObjectsWithTag(string tag) => EngineRuntime.objects.FindAll(g => g.activeInHierarchy && g.tag == tag).ToArray();
-	public static GameObject FindWithTag(string tag) => EngineRuntime.objects.Find(g => g.activeInHierarchy && g.tag == tag);
 }

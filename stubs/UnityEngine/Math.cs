@@ -18,7 +18,6 @@ public static class Mathf
 	public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
 	public static float Floor(float f) => (float)Math.Floor(f);
 	public static int FloorToInt(float f) => (int)Math.Floor(f);
-	public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 	public static float Pow(float f, float p) => (float)Math.Pow(f, p);
 	public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
 }
@@ -45,7 +44,6 @@ public struct Vector3
 	public static Vector3 one => new Vector3(1f, 1f, 1f);
 	public static Vector3 up => new Vector3(0f, 1f, 0f);
 	public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
-	public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 	public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 	public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);

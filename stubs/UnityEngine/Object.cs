@@ -19,7 +19,6 @@ public class Object
 		set { if (this is Component c && (object)c.go != null) c.go.name = value; else objName = value; }
 	}
 
-	public int GetInstanceID() => id;
 	public override int GetHashCode() => id;
 	public override bool Equals(object o) => o is Object ob ? this == ob : o == null && destroyed;
 	public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -31,7 +30,6 @@ public class Object
 
 	public static void Destroy(Object obj) => Destroy(obj, 0f);
 	public static void Destroy(Object obj, float t) { if (!IsNull(obj)) EngineRuntime.QueueDestroy(obj, t); }
-	public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineRuntime.DestroyNow(obj); }
 
 	public static void DontDestroyOnLoad(Object target)
 	{

@@ -24,12 +24,6 @@ public static class PlayerPrefs
 	public static void SetInt(string key, int value) => Values[key] = value.ToString(CultureInfo.InvariantCulture);
 	public static int GetInt(string key) => GetInt(key, 0);
 	public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out string v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int r) ? r : defaultValue;
-	public static void SetFloat(string key, float value) => Values[key] = value.ToString("R", CultureInfo.InvariantCulture);
-	public static float GetFloat(string key) => GetFloat(key, 0f);
-	public static float GetFloat(string key, float defaultValue) => Values.TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
-	public static bool HasKey(string key) => Values.ContainsKey(key);
-	public static void DeleteKey(string key) => Values.Remove(key);
-	public static void DeleteAll() => Values.Clear();
 
 	public static void Save()
 	{
