@@ -16,9 +16,9 @@ namespace Host
 
         public static void Register()
         {
-            EngineRuntime.RegisterScene("Splash", BuildSplash);
-            EngineRuntime.RegisterScene("LoadingScreen", BuildLoadingScreen);
-            EngineRuntime.RegisterScene("Game", BuildGame);
+            // Each scene says when it loads, as the screen would show it.
+            foreach (var (name, build) in new (string, Action)[] { ("Splash", BuildSplash), ("LoadingScreen", BuildLoadingScreen), ("Game", BuildGame) })
+                EngineRuntime.RegisterScene(name, () => { Console.WriteLine("scene " + name); build(); });
         }
 
         static void BuildSplash()

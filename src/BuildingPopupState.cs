@@ -4,12 +4,11 @@ using UnityEngine;
 
 /// <summary>
 /// A placed building's popup: its info and the actions its state allows (activate, upgrade,
-/// relocate, destroy, speed up with cash, gold or a video). The info refreshes while it changes.
+/// relocate, destroy, speed up with cash, gold or a video). The info refreshes each second.
 /// </summary>
 public class BuildingPopupState : PopupBaseState
 {
     private CIGBuilding _building;
-    private bool _requireRefresh;
     private float _nextRefresh;
 
     #region Public API
@@ -73,7 +72,7 @@ public class BuildingPopupState : PopupBaseState
     protected override void OnUpdate()
     {
         base.OnUpdate();
-        if (_requireRefresh && _building != null && Time.realtimeSinceStartup >= _nextRefresh)
+        if (_building != null && Time.realtimeSinceStartup >= _nextRefresh)
             UpdateInfo();
     }
 
@@ -99,7 +98,7 @@ public class BuildingPopupState : PopupBaseState
         BuildingPopupView view = (BuildingPopupView)View;
         view.UpdateInfo(_building);
         bool canSpeedup;
-        string info = _building.InfoText(out _requireRefresh, out canSpeedup);
+        string info = _building.InfoText(out _, out canSpeedup);
         view.SetSpeedupState(canSpeedup, ref info);
         view.SetInfo(info);
         _nextRefresh = Time.realtimeSinceStartup + 1f;
