@@ -29,14 +29,6 @@ namespace Game.Tests
             while (Player.Find<ReceiveRewardPopupView>() != null) play.Tap("ReceiveRewardPopupView", "OnCloseClicked");
         }
 
-        static string Tracked(Action run)
-        {
-            var (old, text) = (Console.Out, new StringWriter());
-            Console.SetOut(text);
-            try { run(); } finally { Console.SetOut(old); }
-            return text.ToString();
-        }
-
         static void Popup(Play play, string method) => play.Tap("BuildingPopupView", method);
         static void Ok(Play play) => play.Tap("HUDConfirmView", "OnOKButtonClicked");
         static decimal Cash(Play play) => play.Get<CIGGameState>().Balance.GetValue("Cash");
@@ -71,7 +63,7 @@ namespace Game.Tests
                 CloseRewards(play);
                 play.Player.Click("park");
                 Popup(play, "OnDestroyClicked");
-                Assert.Contains("Action=Destroy Label=park", Tracked(() => play.Tap("GenericPopupView", "OnGreenButtonClicked")));
+                Assert.Contains("Action=Destroy Label=park", Play.Printed(() => play.Tap("GenericPopupView", "OnGreenButtonClicked")));
                 Assert.False(park);
                 Assert.Empty(EngineRuntime.Exceptions);
             }
@@ -176,7 +168,7 @@ namespace Game.Tests
                 var house = Place(play, "house");
                 play.Tap("HUDView", "OnDemolishClicked");
                 play.Player.Click("house");
-                Assert.Contains("Action=Destroy Label=house", Tracked(() => play.Tap("GenericPopupView", "OnGreenButtonClicked")));
+                Assert.Contains("Action=Destroy Label=house", Play.Printed(() => play.Tap("GenericPopupView", "OnGreenButtonClicked")));
                 Assert.False(house);
 
                 play.Player.Click("rock1");

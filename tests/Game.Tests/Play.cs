@@ -50,6 +50,15 @@ namespace Game.Tests
 
         public void Tap(string type, string method, params string[] args) => Player.Tap(type, method, args);
 
+        /// <summary>What the program prints while run runs (tracked events, opened URLs, ads).</summary>
+        public static string Printed(Action run)
+        {
+            var (old, text) = (Console.Out, new StringWriter());
+            Console.SetOut(text);
+            try { run(); } finally { Console.SetOut(old); }
+            return text.ToString();
+        }
+
         public void Dispose()
         {
             EngineRuntime.Reset();

@@ -27,14 +27,6 @@ public class ShopTests
         CIGWebService.ServerBaseUrl = new Uri(dir + "/").AbsoluteUri;
     }
 
-    internal static string Logged(Action run)
-    {
-        var log = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(log);
-        try { run(); } finally { Console.SetOut(console); }
-        return log.ToString();
-    }
 
     static void Place(Play play, string building)
     {
@@ -98,7 +90,7 @@ public class ShopTests
     [Fact]
     public void BuyingAHousePaysPlacesItConstructingAndTracksConstruction()
     {
-        var log = Logged(() =>
+        var log = Play.Printed(() =>
         {
             using (var play = new Play())
             {

@@ -12,15 +12,6 @@ namespace Game.Tests;
 
 public class SocialTests
 {
-    static string Console(Action run)
-    {
-        var old = System.Console.Out;
-        var text = new StringWriter();
-        System.Console.SetOut(text);
-        try { run(); } finally { System.Console.SetOut(old); }
-        return text.ToString();
-    }
-
     static Play Started()
     {
         var play = new Play();
@@ -94,7 +85,7 @@ public class SocialTests
             Office(play);
             Assert.Equal(new[] { "5 Gold -> 10,000 Cash", "10 Gold -> 22,000 Cash (disabled) locked", "25 Gold -> 60,000 Cash (disabled) locked" }, Deals(play));
             var (cash, gold) = (state.Balance.GetValue("Cash"), state.Balance.GetValue("Gold"));
-            Assert.Contains("Category=Gold plus Action=Exchange office Label=XP Level 1 Value=5", Console(() => play.Tap("ExchangeButton", "OnExchangeClicked")));
+            Assert.Contains("Category=Gold plus Action=Exchange office Label=XP Level 1 Value=5", Play.Printed(() => play.Tap("ExchangeButton", "OnExchangeClicked")));
             Assert.Equal((cash + 10000, gold - 5), (state.Balance.GetValue("Cash"), state.Balance.GetValue("Gold")));
             Assert.Equal(new[] { "5 Gold -> 10,000 Cash", "10 Gold -> 22,000 Cash", "25 Gold -> 60,000 Cash (disabled) locked" }, Deals(play));
             Assert.Empty(EngineRuntime.Exceptions);
@@ -137,7 +128,7 @@ public class SocialTests
             Assert.Matches("FriendcodeLabel: \"Your friend code: [A-Z0-9]{8}\"", play.Show());
             Assert.Equal(true, state.GetValue("socialPopupOpened"));
             Assert.Equal("OpenURL: https://www.facebook.com/examplegamepage/\nOpenURL: https://twitter.com/ExampleStudio\n",
-                Console(() => { play.Tap("SocialPopupView", "OnFacebookClicked"); play.Tap("SocialPopupView", "OnTwitterClicked"); }));
+                Play.Printed(() => { play.Tap("SocialPopupView", "OnFacebookClicked"); play.Tap("SocialPopupView", "OnTwitterClicked"); }));
             play.Player.Back();
             var (cash, gold) = (state.Balance.GetValue("Cash"), state.Balance.GetValue("Gold"));
             Redeem(play, "GIFT");
@@ -185,12 +176,12 @@ public class SocialTests
                 Level(play, 10);
                 Wait(play, 65);
                 Assert.Contains("[PromoPopupView]\n  promoImage: texture promo_harbor", play.Show());
-                Assert.Contains("OpenURL: market://details?id=com.example.harbortycoon", Console(() => play.Tap("PromoPopupView", "OnPromoClicked")));
+                Assert.Contains("OpenURL: market://details?id=com.example.harbortycoon", Play.Printed(() => play.Tap("PromoPopupView", "OnPromoClicked")));
                 play.Player.Back();
                 play.Tap("HUDView", "OnSettingsClicked");
                 play.Tap("SettingsPopupView", "OnOtherGamesClicked");
                 Assert.Contains("[OtherGamesPopupView]\n  _nameLabel: \"Harbor Tycoon\"\n  _image: texture promo_harbor\n  _nameLabel: \"Little Railways\"\naudio", play.Show());
-                Assert.Contains("OpenURL: market://details?id=com.example.littlerailways", Console(() => play.Tap("OtherGameItem@2", "OnClick")));
+                Assert.Contains("OpenURL: market://details?id=com.example.littlerailways", Play.Printed(() => play.Tap("OtherGameItem@2", "OnClick")));
                 Assert.Empty(EngineRuntime.Exceptions);
             }
         }
@@ -236,7 +227,7 @@ public class SocialTests
         {
             Wait(play, 365);
             Assert.Contains("bodyLabel: \"Please rate us in the store!\"\n  titleLabel: \"Enjoying the game?\"", play.Show());
-            Assert.Contains("OpenURL: market://details?id=", Console(() => play.Tap("GenericPopupView", "OnGreenButtonClicked")));
+            Assert.Contains("OpenURL: market://details?id=", Play.Printed(() => play.Tap("GenericPopupView", "OnGreenButtonClicked")));
             Assert.Empty(EngineRuntime.Exceptions);
         }
     }

@@ -37,7 +37,7 @@ public class StoreTests
         MultiIAP.TestAnswersPaid = true;
         try
         {
-            var log = ShopTests.Logged(() =>
+            var log = Play.Printed(() =>
             {
                 using (var play = Started())
                 {
