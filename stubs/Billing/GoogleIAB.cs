@@ -36,17 +36,15 @@ public static class GoogleIABManager
 
 public static class GoogleIAB
 {
-    internal static bool autoVerifySignatures;
-
     // The service connects: billing is there, every purchase will still answer unpaid.
     public static void init(string publicKey)
     {
         GoogleIABManager.FireBillingSupported();
     }
 
+    // No signature is checked on this machine: no purchase is ever paid here.
     public static void setAutoVerifySignatures(bool shouldVerify)
     {
-        autoVerifySignatures = shouldVerify;
     }
 
     // Consumes the owned (unconsumed) purchases of these products.

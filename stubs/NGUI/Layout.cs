@@ -12,12 +12,12 @@ public class UIGrid : MonoBehaviour
     public float cellHeight = 200f;
     public bool repositionNow;
 
-    protected List<Transform> ActiveChildren()
+    internal static List<Transform> ActiveChildren(Transform parent)
     {
         List<Transform> children = new List<Transform>();
-        for (int i = 0; i < transform.childCount; i++)
+        for (int i = 0; i < parent.childCount; i++)
         {
-            Transform child = transform.GetChild(i);
+            Transform child = parent.GetChild(i);
             if (child.gameObject.activeSelf)
             {
                 children.Add(child);
@@ -30,7 +30,7 @@ public class UIGrid : MonoBehaviour
     public virtual void Reposition()
     {
         repositionNow = false;
-        List<Transform> children = ActiveChildren();
+        List<Transform> children = ActiveChildren(transform);
         for (int i = 0; i < children.Count; i++)
         {
             int line = maxPerLine > 0 ? i / maxPerLine : 0;
@@ -56,7 +56,7 @@ public class UIGridPivot : UIGrid
     public override void Reposition()
     {
         base.Reposition();
-        List<Transform> children = ActiveChildren();
+        List<Transform> children = ActiveChildren(transform);
         if (children.Count == 0)
         {
             return;
@@ -78,16 +78,11 @@ public class UICenteredContainer : MonoBehaviour
 
     public void Reposition()
     {
-        List<Transform> children = new List<Transform>();
-        float total = 0f;
-        for (int i = 0; i < transform.childCount; i++)
+        List<Transform> children = UIGrid.ActiveChildren(transform);
+        float total = spacing * Mathf.Max(0, children.Count - 1);
+        foreach (Transform child in children)
         {
-            Transform child = transform.GetChild(i);
-            if (child.gameObject.activeSelf)
-            {
-                children.Add(child);
-                total += HeightOf(child) + (children.Count > 1 ? spacing : 0f);
-            }
+            total += HeightOf(child);
         }
         float y = total / 2f;
         foreach (Transform child in children)

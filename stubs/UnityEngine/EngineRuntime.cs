@@ -38,9 +38,8 @@ public static class EngineRuntime
 
 	public static void Click(GameObject target)
 	{
-		if (target == null || !target.activeInHierarchy) return;
-		foreach (Component c in target.comps.ToArray())
-			if (c is MonoBehaviour m && m.enableCalled) { Messages.Call(m, "OnMouseDown"); Messages.Call(m, "OnMouseUp"); Messages.Call(m, "OnMouseUpAsButton"); }
+		if (target == null) return;
+		EachScript(target, m => m.enableCalled, m => { Messages.Call(m, "OnMouseDown"); Messages.Call(m, "OnMouseUp"); Messages.Call(m, "OnMouseUpAsButton"); });
 	}
 
 	public static void SetPaused(bool paused) => Broadcast("OnApplicationPause", paused);
@@ -55,10 +54,15 @@ public static class EngineRuntime
 
 	static void Broadcast(string message, params object[] args)
 	{
-		foreach (GameObject g in objects.ToArray())
-			if (g.activeInHierarchy)
-				foreach (Component c in g.comps.ToArray())
-					if (c is MonoBehaviour && !c.destroyed) Messages.Call(c, message, args);
+		foreach (GameObject g in objects.ToArray()) EachScript(g, m => true, m => Messages.Call(m, message, args));
+	}
+
+	// The live scripts of an active object that ok admits, on a copy: a message may add or remove components.
+	internal static void EachScript(GameObject g, Func<MonoBehaviour, bool> ok, Action<MonoBehaviour> act)
+	{
+		if (!g.activeInHierarchy) return;
+		foreach (Component c in g.comps.ToArray())
+			if (c is MonoBehaviour m && !m.destroyed && ok(m)) act(m);
 	}
 
 	public static void Reset()
@@ -99,9 +103,10 @@ public static class EngineRuntime
 		}
 		CallAll("LateUpdate");
 		escapeDown = false;
-		for (int guard = 0; guard < 100 && destroys.Exists(d => d.due <= time); guard++)
+		for (int guard = 0; guard < 100; guard++)
 		{
 			List<(Object obj, double due)> due = destroys.FindAll(d => d.due <= time);
+			if (due.Count == 0) break;
 			destroys.RemoveAll(d => d.due <= time);
 			foreach ((Object obj, double _) in due) if (!obj.destroyed) DestroyNow(obj);
 		}
@@ -110,10 +115,7 @@ public static class EngineRuntime
 
 	static void CallAll(string message)
 	{
-		foreach (GameObject g in objects.ToArray())
-			if (g.activeInHierarchy)
-				foreach (Component c in g.comps.ToArray())
-					if (c is MonoBehaviour m && m.started && m.enableCalled && !m.destroyed) Messages.Call(m, message);
+		foreach (GameObject g in objects.ToArray()) EachScript(g, m => m.started && m.enableCalled, m => Messages.Call(m, message));
 	}
 
 	// Scene load: every object not kept by DontDestroyOnLoad goes, then the scene's builder runs.

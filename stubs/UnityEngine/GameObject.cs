@@ -82,9 +82,7 @@ public sealed class GameObject : Object
 	public void SendMessage(string methodName, object value, SendMessageOptions options)
 	{
 		bool found = false;
-		if (activeInHierarchy)
-			foreach (Component c in comps.ToArray())
-				if (c is MonoBehaviour && !c.destroyed) found |= Messages.Send(c, methodName, value);
+		EngineRuntime.EachScript(this, m => true, m => found |= Messages.Send(m, methodName, value));
 		if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 	}
 

@@ -68,7 +68,7 @@ public class Object
 		}
 		GameObject root = CloneTree(src, map);
 		root.name = src.name + "(Clone)";
-		foreach (KeyValuePair<object, object> kv in new List<KeyValuePair<object, object>>(map))
+		foreach (KeyValuePair<object, object> kv in map)
 			if (kv.Key is Component && !(kv.Key is Transform)) CopyFields(kv.Key, kv.Value, map);
 		if (parent != null) root.transform.SetParentQuiet(parent);
 		root.RefreshActive();
@@ -91,11 +91,11 @@ public class Object
 
 	static readonly Type[] engineBases = { typeof(object), typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject) };
 
-	static void CopyFields(object from, object to, Dictionary<object, object> map)
+	static void CopyFields(object from, object to, Dictionary<object, object> map, int depth = 0)
 	{
 		for (Type t = from.GetType(); Array.IndexOf(engineBases, t) < 0; t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (Serialized(f) && CopyValue(f.GetValue(from), map, 0, out object v)) f.SetValue(to, v);
+				if (Serialized(f) && CopyValue(f.GetValue(from), map, depth, out object v)) f.SetValue(to, v);
 	}
 
 	static bool Serialized(FieldInfo f) => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true));
@@ -125,9 +125,7 @@ public class Object
 		}
 		if (!t.IsDefined(typeof(SerializableAttribute), false) || typeof(Delegate).IsAssignableFrom(t)) return false;
 		result = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
-		for (Type bt = t; bt != typeof(object); bt = bt.BaseType)
-			foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (Serialized(f) && CopyValue(f.GetValue(v), map, depth + 1, out object e)) f.SetValue(result, e);
+		CopyFields(v, result, map, depth + 1);
 		return true;
 	}
 }
