@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -48,9 +49,11 @@ namespace Host
             EngineRuntime.Step(FrameTime);
         }
 
+        static IEnumerable<GameObject> Active => EngineRuntime.AllObjects.Where(o => o.activeInHierarchy);
+
         public static T Find<T>() where T : Component
         {
-            return EngineRuntime.AllObjects.Where(o => o.activeInHierarchy)
+            return Active
                 .Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null && IsOn(c));
         }
 
@@ -72,7 +75,7 @@ namespace Host
             var at = typeName.Split('@');
             var n = 0;
             var byIndex = at.Length > 1 && int.TryParse(at[1], out n);
-            var target = EngineRuntime.AllObjects.Where(o => o.activeInHierarchy)
+            var target = Active
                 .SelectMany(o => o.GetComponents<Component>())
                 .Where(c => c != null && c.GetType().Name == at[0] && IsOn(c) && (at.Length == 1 || byIndex || c.gameObject.name == at[1]))
                 .Skip(byIndex ? n - 1 : 0).FirstOrDefault();
@@ -106,7 +109,8 @@ namespace Host
         public string Show()
         {
             var text = new StringBuilder();
-            foreach (var view in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy)
+            var active = Active.ToList();
+            foreach (var view in active
                          .Select(o => (Component)o.GetComponent<GUIView>() ?? o.GetComponent<MoreCashGoldPopupView>()).Where(v => v != null))
             {
                 text.AppendLine("[" + view.GetType().Name + "]");
@@ -117,15 +121,15 @@ namespace Host
                     if (line != null) text.AppendLine("  " + widget.gameObject.name + ": " + line);
                 }
             }
-            foreach (var source in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<AudioSource>()).Where(s => s != null))
+            foreach (var source in active.Select(o => o.GetComponent<AudioSource>()).Where(s => s != null))
                 text.AppendLine("audio " + source.gameObject.name + ": " + (source.mute ? "muted" : source.isPlaying ? "playing" : "stopped"));
-            foreach (var tile in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<IXBEROEngine.GridTile>()).Where(t => t != null && t.IsOnGrid))
+            foreach (var tile in active.Select(o => o.GetComponent<IXBEROEngine.GridTile>()).Where(t => t != null && t.IsOnGrid))
                 text.AppendLine("tile " + tile.name + ": " + (tile.GetComponent<SpriteRenderer>()?.enabled == false ? "hidden" : "shown")
                     + (tile is IXBEROEngine.UpgradableBuilding b && b.levelIcon != null && b.levelIcon.activeSelf ? ", level icon" : ""));
-            foreach (var o in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy && (o.GetComponent<TimedEventCollectableItem>() != null
+            foreach (var o in active.Where(o => (o.GetComponent<TimedEventCollectableItem>() != null
                 || o.GetComponent<TimedEventMovingObject>() != null && o.GetComponent<SpriteRenderer>().enabled)))
                 text.AppendLine("event " + o.name + " at " + o.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture) + ", " + o.transform.position.y.ToString("0.0", CultureInfo.InvariantCulture));
-            foreach (var car in EngineRuntime.AllObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<CIGFeedbackManager.VehicleWithMission>()).Where(c => c != null && c.Mission != null))
+            foreach (var car in active.Select(o => o.GetComponent<CIGFeedbackManager.VehicleWithMission>()).Where(c => c != null && c.Mission != null))
                 text.AppendLine("balloon " + car.Mission.MissionType + " on " + car.name);
             foreach (var pling in IconManager.RecentPlings) text.AppendLine("pling: " + pling);
             IconManager.RecentPlings.Clear();

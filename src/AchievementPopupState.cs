@@ -16,17 +16,14 @@ public class AchievementPopupState : PopupBaseState
         set
         {
             _achievement = value;
-            string key = value.ToString();
-            foreach (AchievementDefinition definition in GameObject.Find("/Island").GetComponent<AchievementManager>().Achievements)
+            AchievementDefinition definition = GameObject.Find("/Island").GetComponent<CIGAchievementManager>().Get(value);
+            if (definition == null)
             {
-                if (definition.Key == key)
-                {
-                    ((AchievementPopupView)View).UpdateValues(definition);
-                    definition.Shown = true;
-                    return;
-                }
+                Debug.LogWarningFormat("No achievement {0}", value);
+                return;
             }
-            Debug.LogWarningFormat("No achievement {0}", key);
+            ((AchievementPopupView)View).UpdateValues(definition);
+            definition.Shown = true;
         }
     }
 

@@ -341,7 +341,7 @@ public class CIGBuilding : UpgradableBuilding
 		ApplyContributions(false);
 		base.OnUpgradeCompleted(upgradedTime);
 		ApplyContributions(true);
-		GameObject.Find("/Island").GetComponent<CIGAchievementManager>().Upgrades.Add(1);
+		island.GetComponent<CIGAchievementManager>().Upgrades.Add(1);
 		island.MarkDirty();
 	}
 
@@ -376,7 +376,7 @@ public class CIGBuilding : UpgradableBuilding
 		_constructionTimeLeft = 0;
 		UpdateRoad();
 		CheckUpgradePossible();
-		GameObject.Find("/Island").GetComponent<CIGAchievementManager>().Buildings.Add(1);
+		island.GetComponent<CIGAchievementManager>().Buildings.Add(1);
 		island.MarkDirty();
 	}
 }

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using IXBERO.Core;
 using IXBEROEngine;
@@ -119,13 +119,10 @@ public class CIGGameState : GameState
 	/// </summary>
 	public void SpendCurrencies(Currencies price, bool enableGoldAsAlternativeForCash, Action<bool, Currencies> callback)
 	{
-		foreach (KeyValuePair<string, decimal> amount in price)
+		if (Balance.MissingCurrencies(price).Any())
 		{
-			if (Balance.GetValue(amount.Key) < amount.Value)
-			{
-				SingletonMonobehaviour<MoreCashGoldPopupState>.Instance.ShowPopup(price, enableGoldAsAlternativeForCash, callback ?? ((ok, spent) => { }));
-				return;
-			}
+			SingletonMonobehaviour<MoreCashGoldPopupState>.Instance.ShowPopup(price, enableGoldAsAlternativeForCash, callback ?? ((ok, spent) => { }));
+			return;
 		}
 		SetValue("Balance", Balance - price);
 		if (callback != null)

@@ -70,7 +70,7 @@ public class CityIsland : IsometricIsland
 		{
 			return;
 		}
-		Confirm(Localization.Get("confirm_building_hint"), () =>
+		Confirm(null, () =>
 		{
 			gameState.SpendCurrencies(building.PurchasePrice, true, (success, spent) =>
 			{

@@ -79,7 +79,6 @@ public class HUDConfirmState : State
     protected override void OnUpdate()
     {
         base.OnUpdate();
-        UpdateView();
         if (Input.GetKeyDown(KeyCode.Escape))
             CancelClicked();
     }
@@ -99,7 +98,7 @@ public class HUDConfirmState : State
         HUDConfirmView view = (HUDConfirmView)View;
         if (string.IsNullOrEmpty(_hint))
             view.HideHint();
-        else if (view.hintLabel.text != _hint || !view.hintLabel.gameObject.activeSelf)
+        else
             view.SetHintText(_hint);
         view.SetFlipButtonVisible(FlipEvent != null);
     }

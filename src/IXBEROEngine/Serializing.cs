@@ -64,12 +64,8 @@ namespace IXBEROEngine
 		private void Send(string methodName, params object[] arguments)
 		{
 			Type[] types = Array.ConvertAll(arguments, argument => argument.GetType());
-			foreach (MonoBehaviour component in GetComponentsInChildren<MonoBehaviour>(true))
+			foreach (MonoBehaviour component in gameObject.GetComponents<MonoBehaviour>())
 			{
-				if (component.gameObject != gameObject)
-				{
-					continue;
-				}
 				for (Type type = component.GetType(); type != null; type = type.BaseType)
 				{
 					MethodInfo method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, types, null);

@@ -21,9 +21,9 @@ namespace IXBEROEngine
 
 		public void Track(ITrackingEvent trackingEvent)
 		{
+			IGameEvent gameEvent = trackingEvent as IGameEvent;
 			foreach (ITrackingEvent type in _trackerTypes)
 			{
-				IGameEvent gameEvent = trackingEvent as IGameEvent;
 				if (gameEvent != null)
 				{
 					Send(type, gameEvent.Convert(type));
