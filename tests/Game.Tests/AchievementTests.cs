@@ -25,7 +25,7 @@ namespace Game.Tests
             play.Player.Wait(60);
             var screen = Screen(play);
             Assert.Contains("[ReceiveRewardPopupView]\n  TitleLabel: \"Play 1 minute\"", screen);
-            Assert.Equal(11, play.Get<CIGGameState>().Balance.GetValue("Gold"));
+            Assert.Equal(11, play.Balance("Gold"));
             Assert.Contains("3MinutesPlayed: button achievement_minutesplayed\n  _mark: sprite mark", screen);
             play.Tap("ReceiveRewardPopupView", "OnCloseClicked");
             play.Tap("HUDView", "OnProgressHoursPlayedClicked");
@@ -44,7 +44,7 @@ namespace Game.Tests
             Assert.Equal(9, Regex.Matches(Screen(play), "ProgressLabel: \"0/").Count);
             play.Player.Back();
             play.Get<CIGAchievementManager>().Upgrades.Add(50);
-            Assert.Equal(10 + 1 + 2 + 3 + 4, play.Get<CIGGameState>().Balance.GetValue("Gold"));
+            Assert.Equal(10 + 1 + 2 + 3 + 4, play.Balance("Gold"));
             var titles = new List<string>();
             for (ReceiveRewardPopupView v; (v = Player.Find<ReceiveRewardPopupView>()) != null; play.Tap("ReceiveRewardPopupView", "OnCloseClicked"))
                 titles.Add(v.TitleLabel.text);
@@ -80,7 +80,7 @@ namespace Game.Tests
                     Assert.Contains("pling: " + plings[type] + " " + (Count(type) - before), play.Show());
                     Assert.Null(car.Mission);
                     kinds.Remove(type);
-                    while (Player.Find<ReceiveRewardPopupView>() != null) play.Tap("ReceiveRewardPopupView", "OnCloseClicked");
+                    play.CloseRewards();
                 }
             }
             Assert.Empty(kinds);

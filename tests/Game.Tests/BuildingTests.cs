@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Host;
 using IXBEROEngine;
@@ -17,41 +15,27 @@ namespace Game.Tests
             return play;
         }
 
-        static CIGBuilding Place(Play play, string name)
-        {
-            play.Get<CityIsland>().StartBuilding(BuildingManager.Instance.GetBuilding(name));
-            Ok(play);
-            return play.Get<CityIsland>().grid.Tiles.OfType<CIGBuilding>().Last(b => b.CachedName == name);
-        }
-
-        static void CloseRewards(Play play)
-        {
-            while (Player.Find<ReceiveRewardPopupView>() != null) play.Tap("ReceiveRewardPopupView", "OnCloseClicked");
-        }
-
         static void Popup(Play play, string method) => play.Tap("BuildingPopupView", method);
         static void Ok(Play play) => play.Tap("HUDConfirmView", "OnOKButtonClicked");
-        static decimal Cash(Play play) => play.Get<CIGGameState>().Balance.GetValue("Cash");
-        static decimal Gold(Play play) => play.Get<CIGGameState>().Balance.GetValue("Gold");
 
         [Fact]
         public void BuildingPopupFollowsTheBuildingThroughEachAction()
         {
             using (var play = Start())
             {
-                var park = Place(play, "park");
+                var park = play.Place("park");
                 play.Player.Click("park");
                 var screen = play.Show();
                 Assert.Contains("TitleLabel: \"Park\"\n  SpeedupCashButton", screen);
                 Assert.Contains("BuildingSprite: sprite park", screen);
                 Popup(play, "OnSpeedupCashClicked");
-                Assert.Equal(5000 - 300 - 500, Cash(play));
+                Assert.Equal(5000 - 300 - 500, play.Balance("Cash"));
                 Assert.Equal(1, play.Get<CIGAchievementManager>().Speedups.Value);
                 Assert.Contains("ActivateButton", play.Show());
                 Popup(play, "OnUpgradeClicked");
                 Assert.Contains("RelocateButton", play.Show());
                 Popup(play, "OnUpgradeClicked");
-                Assert.Equal(4200 - 195, Cash(play));
+                Assert.Equal(4200 - 195, play.Balance("Cash"));
                 Assert.Contains("Upgrading", play.Show());
                 play.Player.Wait(61);
                 Assert.Contains("Level 1 of 5", play.Show());
@@ -60,7 +44,7 @@ namespace Game.Tests
                 Popup(play, "OnRelocateClicked");
                 Ok(play);
                 Assert.NotEqual((u, v), (park.u, park.v));
-                CloseRewards(play);
+                play.CloseRewards();
                 play.Player.Click("park");
                 Popup(play, "OnDestroyClicked");
                 Assert.Contains("Action=Destroy Label=park", Play.Printed(() => play.Tap("GenericPopupView", "OnGreenButtonClicked")));
@@ -74,14 +58,14 @@ namespace Game.Tests
         {
             using (var play = Start())
             {
-                var house = Place(play, "house");
+                var house = play.Place("house");
                 play.Player.Click("house");
                 Popup(play, "OnSpeedupGoldClicked");
                 Assert.Equal(BuildingState.Normal, house.state);
-                Assert.Equal(10 - 1 + 1 + 1, Gold(play)); // Speedups and Buildings rewards
+                Assert.Equal(10 - 1 + 1 + 1, play.Balance("Gold")); // Speedups and Buildings rewards
                 Popup(play, "OnUpgradeClicked");
 
-                play.Get<CIGGameState>().GiveCurrencies(new Currencies("Cash", 7500 - Cash(play)));
+                play.Get<CIGGameState>().GiveCurrencies(new Currencies("Cash", 7500 - play.Balance("Cash")));
                 house.upgradeTime = 1801;
                 Popup(play, "OnUpgradeClicked");
                 var screen = play.Show();
@@ -101,41 +85,31 @@ namespace Game.Tests
         [Fact]
         public void CommunityBuildingMakesHappyOnlyWithRoadAndCostsAsTheServerSays()
         {
-            var server = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"))).FullName;
-            File.WriteAllText(Path.Combine(server, "api.properties"), "community_building_cost_cash_multiplier=2\n");
-            CIGWebService.ServerBaseUrl = new Uri(server + "/").AbsoluteUri;
-            try
+            using (Play.Server("community_building_cost_cash_multiplier=2"))
+            using (var play = Start())
             {
-                using (var play = Start())
-                {
-                    var state = play.Get<CIGGameState>();
-                    state.GiveCurrencies(new Currencies("Cash", 2000));
-                    Place(play, "school");
-                    Assert.Equal(7000 - 6000, Cash(play));
-                    play.Player.Click("school");
-                    Popup(play, "OnSpeedupCashClicked");
-                    Popup(play, "OnUpgradeClicked");
-                    Assert.Equal(0, state.Happiness);
-                    Assert.Contains("needs a road", play.Show());
-                    Popup(play, "OnCloseClicked");
+                var state = play.Get<CIGGameState>();
+                state.GiveCurrencies(new Currencies("Cash", 2000));
+                play.Place("school");
+                Assert.Equal(7000 - 6000, play.Balance("Cash"));
+                play.Player.Click("school");
+                Popup(play, "OnSpeedupCashClicked");
+                Popup(play, "OnUpgradeClicked");
+                Assert.Equal(0, state.Happiness);
+                Assert.Contains("needs a road", play.Show());
+                Popup(play, "OnCloseClicked");
 
-                    play.Tap("HUDView", "OnRoadsClicked");
-                    Ok(play);
-                    Assert.Equal(20, state.Happiness);
-                    CloseRewards(play);
-                    play.Player.Click("school");
-                    Assert.Equal("Happiness: 20\nLevel 0 of 5\nUpgrade to level 1 for 7,800 Cash\nHappiness +6", Player.Find<BuildingPopupView>().InfoLabel.text);
+                play.Tap("HUDView", "OnRoadsClicked");
+                Ok(play);
+                Assert.Equal(20, state.Happiness);
+                play.CloseRewards();
+                play.Player.Click("school");
+                Assert.Equal("Happiness: 20\nLevel 0 of 5\nUpgrade to level 1 for 7,800 Cash\nHappiness +6", Player.Find<BuildingPopupView>().InfoLabel.text);
 
-                    play.Restart();
-                    play.Player.Wait(1);
-                    Assert.Equal(20, play.Get<CIGGameState>().Happiness);
-                    Assert.Empty(EngineRuntime.Exceptions);
-                }
-            }
-            finally
-            {
-                CIGWebService.ServerBaseUrl = null;
-                Directory.Delete(server, true);
+                play.Restart();
+                play.Player.Wait(1);
+                Assert.Equal(20, play.Get<CIGGameState>().Happiness);
+                Assert.Empty(EngineRuntime.Exceptions);
             }
         }
 
@@ -165,7 +139,7 @@ namespace Game.Tests
         {
             using (var play = Start())
             {
-                var house = Place(play, "house");
+                var house = play.Place("house");
                 play.Tap("HUDView", "OnDemolishClicked");
                 play.Player.Click("house");
                 Assert.Contains("Action=Destroy Label=house", Play.Printed(() => play.Tap("GenericPopupView", "OnGreenButtonClicked")));
@@ -174,13 +148,13 @@ namespace Game.Tests
                 play.Player.Click("rock1");
                 Assert.Contains("bodyLabel: \"Remove this rock for 3,000 Cash?\"", play.Show());
                 play.Tap("GenericPopupView", "OnGreenButtonClicked");
-                Assert.Equal(4500 - 3000, Cash(play));
+                Assert.Equal(4500 - 3000, play.Balance("Cash"));
                 Assert.Equal(1, play.Get<CIGAchievementManager>().Remove_Rocks.Value);
                 play.Player.Wait(1.5f);
                 Assert.NotNull(Player.FindObject("rock1"));
                 play.Player.Wait(0.6f);
                 Assert.Null(Player.FindObject("rock1"));
-                Assert.InRange(play.Get<CIGGameState>().Balance.GetValue("XP"), 5, 25);
+                Assert.InRange(play.Balance("XP"), 5, 25);
                 Assert.Empty(EngineRuntime.Exceptions);
             }
         }
@@ -190,7 +164,7 @@ namespace Game.Tests
         {
             using (var play = Start())
             {
-                var house = Place(play, "house");
+                var house = play.Place("house");
                 play.Tap("HUDView", "OnDemolishClicked");
                 play.Player.Click("house");
                 play.Tap("GenericPopupView", "OnRedButtonClicked");
@@ -202,7 +176,7 @@ namespace Game.Tests
                 play.Player.Click("rock2");
                 play.Tap("GenericPopupView", "OnRedButtonClicked");
                 Assert.True(house);
-                Assert.Equal(5000 - 500, Cash(play));
+                Assert.Equal(5000 - 500, play.Balance("Cash"));
                 Assert.Equal(BuildingState.Normal, rock.state);
             }
         }
@@ -219,9 +193,9 @@ namespace Game.Tests
                 play.Tap("BuyExpansionPopupView", "OnBuyWithGoldClicked");
                 Assert.Equal(14, play.Get<CityIsland>().grid.width);
                 Assert.Equal(1, play.Get<CIGAchievementManager>().Expansions.Value);
-                Assert.Equal(10 - 1 + 1, Gold(play));
+                Assert.Equal(10 - 1 + 1, play.Balance("Gold"));
                 Assert.DoesNotContain("[BuyExpansionPopupView]", play.Show());
-                CloseRewards(play);
+                play.CloseRewards();
                 play.Player.Click("expansion");
                 Assert.Contains("Buy for 25,000 cash", play.Show());
                 play.Restart();
@@ -242,12 +216,12 @@ namespace Game.Tests
                 play.Tap("SpeedupPopupView", "OnCancelClicked");
                 Assert.DoesNotContain("[SpeedupPopupView]", play.Show());
 
-                var house = Place(play, "house");
+                var house = play.Place("house");
                 play.Tap("HUDView", "OnSpeedUpTimeClicked");
                 play.Tap("SpeedupPopupView", "OnConfirmClicked");
                 play.Player.Wait(0.5f);
                 Assert.True(island.IsTimeSpeedupActive);
-                Assert.Equal(10 - 10 + 1, Gold(play)); // the Buildings reward
+                Assert.Equal(10 - 10 + 1, play.Balance("Gold")); // the Buildings reward
                 Assert.DoesNotContain("_videoButton", play.Show());
                 Assert.Equal(BuildingState.Normal, house.state);
                 play.Tap("HUDView", "OnSpeedUpTimeClicked");

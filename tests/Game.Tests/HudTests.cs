@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using IXBEROEngine;
@@ -80,21 +79,11 @@ public class HudTests
 
     static string SaleScreen(string type, double hours, bool tap = false)
     {
-        var dir = Directory.CreateTempSubdirectory().FullName;
-        File.WriteAllText(dir + "/api.properties", "sale_type=" + type + "\nsale_end=" + DateTime.UtcNow.AddHours(hours).ToString("o"));
-        CIGWebService.ServerBaseUrl = new Uri(dir + "/").AbsoluteUri;
-        try
-        {
-            using var play = new Play();
-            if (tap) play.Tap("HUDView", "OnSaleClicked");
-            Assert.Empty(EngineRuntime.Exceptions);
-            return play.Show().Replace("\r", "");
-        }
-        finally
-        {
-            CIGWebService.ServerBaseUrl = null;
-            Directory.Delete(dir, true);
-        }
+        using var server = Play.Server("sale_type=" + type, "sale_end=" + DateTime.UtcNow.AddHours(hours).ToString("o"));
+        using var play = new Play();
+        if (tap) play.Tap("HUDView", "OnSaleClicked");
+        Assert.Empty(EngineRuntime.Exceptions);
+        return play.Show().Replace("\r", "");
     }
 
     [Fact]
@@ -124,25 +113,22 @@ public class HudTests
     [Fact]
     public void EachLevelReachedGetsItsPopupWithItsBuildingsOrCurrencyAndClosingTellsTheAdManager()
     {
-        var console = Console.Out;
-        var output = new StringWriter();
         using var play = new Play();
         play.Get<CIGGameState>().EarnCurrencies(new Currencies("XP", 2100)); // level 7
-        Console.SetOut(output);
-        var screens = Enumerable.Range(2, 6).Select(level =>
+        string[] screens = null;
+        var output = Play.Printed(() => screens = Enumerable.Range(2, 6).Select(level =>
         {
             play.Player.Wait(1);
             var screen = play.Show();
             play.Tap("LevelUpPopupView", "OnCloseClicked");
             return screen;
-        }).ToArray();
-        Console.SetOut(console);
+        }).ToArray());
         Has(screens[1], "_buildingLabel1: \"Apartment\"");
         Assert.DoesNotContain("_buildingLabel2", screens[1]);
         Has(screens[2], "_currencyLabel: \"3,000 Cash!\"");
         Has(screens[5], "_currencyLabel: \"2 Gold!\"");
         Assert.DoesNotContain("_buildingLabel1", screens[5]);
-        Has(output.ToString(), "interstitial ad shown: level_up_");
+        Has(output, "interstitial ad shown: level_up_");
         Assert.Empty(EngineRuntime.Exceptions);
     }
 

@@ -50,6 +50,44 @@ namespace Game.Tests
 
         public void Tap(string type, string method, params string[] args) => Player.Tap(type, method, args);
 
+        public decimal Balance(string currency) => Get<CIGGameState>().Balance.GetValue(currency);
+
+        public void EndTutorial()
+        {
+            Tap("HUDView", "OnQuitTutorialClicked");
+            Tap("GenericPopupView", "OnGreenButtonClicked");
+            Player.Wait(2);
+        }
+
+        public void CloseRewards()
+        {
+            while (Player.Find<ReceiveRewardPopupView>() != null) Tap("ReceiveRewardPopupView", "OnCloseClicked");
+        }
+
+        /// <summary>Starts placing the building and confirms the spot.</summary>
+        public CIGBuilding Place(string prefabName)
+        {
+            Get<CityIsland>().StartBuilding(BuildingManager.Instance.GetBuilding(prefabName));
+            Tap("HUDConfirmView", "OnOKButtonClicked");
+            return Get<CityIsland>().grid.Tiles.OfType<CIGBuilding>().Last(b => b.CachedName == prefabName);
+        }
+
+        /// <summary>Points the game, until disposed, at a copy of the bundled server folder whose pull answer has these lines added.</summary>
+        public static IDisposable Server(params string[] apiLines)
+        {
+            var dir = Directory.CreateTempSubdirectory("server-").FullName;
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Server")))
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            File.AppendAllLines(Path.Combine(dir, "api.properties"), apiLines);
+            CIGWebService.ServerBaseUrl = new Uri(dir + "/").AbsoluteUri;
+            return new Undo(() => { CIGWebService.ServerBaseUrl = null; Directory.Delete(dir, true); });
+        }
+
+        sealed class Undo(Action undo) : IDisposable
+        {
+            public void Dispose() => undo();
+        }
+
         /// <summary>What the program prints while run runs (tracked events, opened URLs, ads).</summary>
         public static string Printed(Action run)
         {

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using IXBEROEngine;
 using UnityEngine;
@@ -9,25 +7,6 @@ namespace Game.Tests;
 
 public class ShopTests
 {
-    internal static void EndTutorial(Play play)
-    {
-        play.Tap("HUDView", "OnQuitTutorialClicked");
-        play.Tap("GenericPopupView", "OnGreenButtonClicked");
-        play.Player.Wait(2);
-    }
-
-    // Points the game at a copy of the server folder whose pull answer has these lines added.
-    internal static void Server(params string[] apiLines)
-    {
-        var dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Server")))
-            File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-        File.AppendAllLines(Path.Combine(dir, "api.properties"), apiLines);
-        CIGWebService.ServerBaseUrl = new Uri(dir + "/").AbsoluteUri;
-    }
-
-
     static void Place(Play play, string building)
     {
         play.Tap("HUDView", "OnShopClicked");
@@ -38,14 +17,12 @@ public class ShopTests
     static CIGBuilding OnIsland(Play play, string name) =>
         play.Get<IXBEROEngine.Grid>().Tiles.OfType<CIGBuilding>().FirstOrDefault(b => b.name == name);
 
-    internal static decimal Balance(Play play, string currency) => play.Get<CIGGameState>().Balance.GetValue(currency);
-
     [Fact]
     public void ShopShowsCategoriesItemsAndBankBackReturnsCloseClosesAll()
     {
         using (var play = new Play())
         {
-            EndTutorial(play);
+            play.EndTutorial();
             play.Player.Back();
             play.Tap("HUDView", "OnShopClicked");
             Assert.Contains("Commercial: button shop_commercial", play.Show());
@@ -66,25 +43,21 @@ public class ShopTests
     [Fact]
     public void LockedItemsOpenNothingAndASaleShowsItsIconAndSalePacks()
     {
-        Server("sale_type=gold", "sale_end=2099-12-31T23:59:59Z");
-        try
+        using (Play.Server("sale_type=gold", "sale_end=2099-12-31T23:59:59Z"))
+        using (var play = new Play())
         {
-            using (var play = new Play())
-            {
-                EndTutorial(play);
-                play.Player.Back();
-                play.Tap("HUDView", "OnShopClicked");
-                Assert.Contains("_saleIcon: sprite sale", play.Show());
-                play.Tap("ShopPopupView", "OnCommercialClicked");
-                play.Tap("ShopItem@bakery", "OnClicked");
-                Assert.DoesNotContain("[BuyBuildingPopupView]", play.Show());
-                play.Tap("ShopItemsPopupView", "OnAddCurrencyClicked");
-                var bank = play.Show();
-                Assert.Contains("\"52 Gold", bank);
-                Assert.DoesNotContain("\"35 Gold", bank);
-            }
+            play.EndTutorial();
+            play.Player.Back();
+            play.Tap("HUDView", "OnShopClicked");
+            Assert.Contains("_saleIcon: sprite sale", play.Show());
+            play.Tap("ShopPopupView", "OnCommercialClicked");
+            play.Tap("ShopItem@bakery", "OnClicked");
+            Assert.DoesNotContain("[BuyBuildingPopupView]", play.Show());
+            play.Tap("ShopItemsPopupView", "OnAddCurrencyClicked");
+            var bank = play.Show();
+            Assert.Contains("\"52 Gold", bank);
+            Assert.DoesNotContain("\"35 Gold", bank);
         }
-        finally { CIGWebService.ServerBaseUrl = null; }
     }
 
     [Fact]
@@ -101,7 +74,7 @@ public class ShopTests
                 play.Tap("BuyBuildingPopupView", "OnBuildClicked");
                 Assert.Contains("hintLabel: \"Place the building\"", play.Show());
                 play.Tap("HUDConfirmView", "OnOKButtonClicked");
-                Assert.Equal(4500m, Balance(play, "Cash"));
+                Assert.Equal(4500m, play.Balance("Cash"));
                 Assert.True(OnIsland(play, "house").ConstructionTimeLeft > 0);
                 Assert.Empty(EngineRuntime.Exceptions);
             }
@@ -119,7 +92,7 @@ public class ShopTests
             Assert.Equal(-1f, Host.Player.FindObject("house").transform.localScale.x);
             play.Tap("HUDConfirmView", "OnCancelButtonClicked");
             Assert.Null(OnIsland(play, "house"));
-            Assert.Equal(5000m, Balance(play, "Cash"));
+            Assert.Equal(5000m, play.Balance("Cash"));
             Assert.DoesNotContain("[HUDConfirmView]", play.Show());
         }
     }

@@ -15,7 +15,7 @@ public class SocialTests
     static Play Started()
     {
         var play = new Play();
-        ShopTests.EndTutorial(play);
+        play.EndTutorial();
         CloseAll(play); // the starter package offer
         return play;
     }
@@ -26,7 +26,7 @@ public class SocialTests
         for (var t = 0f; t < seconds; t += 5)
         {
             play.Player.Wait(5);
-            while (Player.Find<ReceiveRewardPopupView>() != null) play.Tap("ReceiveRewardPopupView", "OnCloseClicked");
+            play.CloseRewards();
         }
     }
 
@@ -67,8 +67,7 @@ public class SocialTests
 
     static void Office(Play play)
     {
-        play.Get<CityIsland>().StartBuilding(BuildingManager.Instance.GetBuilding("exchange_office"));
-        play.Tap("HUDConfirmView", "OnOKButtonClicked");
+        play.Place("exchange_office");
         Wait(play, 35);
         play.Player.Click("exchange_office");
         play.Tap("BuildingPopupView", "OnUpgradeClicked"); // activates it

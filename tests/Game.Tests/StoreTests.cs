@@ -25,7 +25,7 @@ public class StoreTests
             Assert.Contains("TitleLabel: \"15,000 Cash, 80 XP\"\n  PriceLabel: \"€5.99\"", play.Show());
             play.Tap("ShopItem@city.gold1", "OnClicked");
             Assert.Contains("titleLabel: \"Purchase failed\"", play.Show());
-            Assert.Equal(10m, ShopTests.Balance(play, "Gold"));
+            Assert.Equal(10m, play.Balance("Gold"));
             Assert.False(CIGStore.HasMadePurchase);
             Assert.Empty(EngineRuntime.Exceptions);
         }
@@ -44,12 +44,12 @@ public class StoreTests
                     play.Tap("HUDView", "OnAddCurrencyClicked");
                     play.Tap("ShopItem@city.gold1", "OnClicked");
                     Assert.Contains("bodyLabel: \"You received 10 Gold, 10 XP.\"", play.Show());
-                    Assert.Equal(20m, ShopTests.Balance(play, "Gold"));
+                    Assert.Equal(20m, play.Balance("Gold"));
                     Assert.False(CIGStore.HasMadePurchase);
                     PurchaseVerification.AcceptAll = true;
                     play.Tap("GenericPopupView", "OnGreenButtonClicked");
                     play.Tap("ShopItem@city.cash1", "OnClicked");
-                    Assert.Equal(7500m, ShopTests.Balance(play, "Cash"));
+                    Assert.Equal(7500m, play.Balance("Cash"));
                     Assert.Empty(Storage.Get(StorageLifecycle.Forever).GetDictionary("PurchaseDatabase"));
                     Assert.True(CIGStore.HasMadePurchase);
                 }
@@ -90,7 +90,7 @@ public class StoreTests
         {
             using (var play = Started())
             {
-                Assert.Equal(7500m, ShopTests.Balance(play, "Cash"));
+                Assert.Equal(7500m, play.Balance("Cash"));
                 Assert.Contains("You received 2,500 Cash, 10 XP.", play.Show());
                 Assert.Empty(IAP.androidPurchasedItems);
             }
@@ -103,7 +103,7 @@ public class StoreTests
     {
         using (var play = Started())
         {
-            ShopTests.EndTutorial(play);
+            play.EndTutorial();
             var screen = play.Show();
             Assert.Contains("_offerTimeLeftLabel: \"3h 59m", screen);
             Assert.Contains("_diamondBonusPercentageLabel: \"100%\"", screen);
@@ -111,7 +111,7 @@ public class StoreTests
             Assert.Contains("AmountLabel: \"50\"\n  PriceLabel: \"€1.99\"", screen); // the HUD's gold pack button
             play.Tap("StartersPackagePopupView", "OnDiamondPackClick");
             Assert.Contains("titleLabel: \"Purchase failed\"", play.Show());
-            Assert.Equal(10m, ShopTests.Balance(play, "Gold"));
+            Assert.Equal(10m, play.Balance("Gold"));
             play.Restart();
             play.Player.Wait(2);
             screen = play.Show();
@@ -124,27 +124,25 @@ public class StoreTests
     [Fact]
     public void StarterDealEndsAtItsTimeThenTheServerOpensANewOne()
     {
-        ShopTests.Server("starterpack_duration_seconds=1");
-        try
+        using (Play.Server("starterpack_duration_seconds=1"))
+        using (var play = new Play())
         {
-            using (var play = new Play())
+            play.EndTutorial();
+            Assert.Contains("[StartersPackagePopupView]", play.Show());
+            Thread.Sleep(1100);
+            play.Player.Wait(2);
+            var screen = play.Show();
+            Assert.DoesNotContain("[StartersPackagePopupView]", screen);
+            Assert.DoesNotContain("AmountLabel", screen);
+            play.Restart();
+            play.Player.Wait(3);
+            Assert.DoesNotContain("AmountLabel", play.Show());
+            using (Play.Server("startersPackageDealSeconds=600"))
             {
-                ShopTests.EndTutorial(play);
-                Assert.Contains("[StartersPackagePopupView]", play.Show());
-                Thread.Sleep(1100);
-                play.Player.Wait(2);
-                var screen = play.Show();
-                Assert.DoesNotContain("[StartersPackagePopupView]", screen);
-                Assert.DoesNotContain("AmountLabel", screen);
-                play.Restart();
-                play.Player.Wait(3);
-                Assert.DoesNotContain("AmountLabel", play.Show());
-                ShopTests.Server("startersPackageDealSeconds=600");
                 play.Restart();
                 play.Player.Wait(3);
                 Assert.Contains("_offerTimeLeftLabel: \"9m", play.Show());
             }
         }
-        finally { CIGWebService.ServerBaseUrl = null; }
     }
 }

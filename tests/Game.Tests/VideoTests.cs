@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Host;
@@ -76,8 +75,7 @@ namespace Game.Tests
         public void SpeedupVideoFinishesTheUpgradeAndTheNextVideoRewardWaits()
         {
             using var play = new Play();
-            play.Get<CityIsland>().StartBuilding(BuildingManager.Instance.GetBuilding("park"));
-            play.Tap("HUDConfirmView", "OnOKButtonClicked");
+            play.Place("park");
             play.Player.Wait(6);
             play.Tap("ReceiveRewardPopupView", "OnCloseClicked");
             play.Player.Click("park");
@@ -97,21 +95,18 @@ namespace Game.Tests
         public void InterstitialOnEverySecondLevelUpFromLevelFive()
         {
             using var play = new Play();
-            var old = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try
+            var log = "";
+            foreach (var xp in new[] { 600, 2800 - 600 })
             {
-                foreach (var xp in new[] { 600, 2800 - 600 })
+                Assert.DoesNotContain("interstitial", log);
+                log += Play.Printed(() =>
                 {
-                    Assert.DoesNotContain("interstitial", log.ToString());
                     play.Get<CIGGameState>().EarnCurrencies(new Currencies("XP", xp));
                     while (Player.Find<LevelUpPopupView>() != null) play.Tap("LevelUpPopupView", "OnCloseClicked");
-                }
+                });
             }
-            finally { Console.SetOut(old); }
             // Levels 5 to 8: every second one, whichever the count so far.
-            var ads = Regex.Matches(log.ToString(), @"interstitial ad shown: level_up_(\d)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            var ads = Regex.Matches(log, @"interstitial ad shown: level_up_(\d)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
             Assert.True(ads.SequenceEqual(new[] { 5, 7 }) || ads.SequenceEqual(new[] { 6, 8 }));
             Assert.Empty(EngineRuntime.Exceptions);
         }
