@@ -28,6 +28,8 @@ public class AchievementPopupView : PopupBaseView
 
 	private Rect _maxIconBounds = new Rect(0f, 0f, 175f, 175f);
 
+	private int _backgroundHeight;
+
 	public void UpdateValues(AchievementDefinition achievement)
 	{
 		IconSprite.spriteName = achievement.SpriteName;
@@ -38,6 +40,10 @@ public class AchievementPopupView : PopupBaseView
 		Rect rect = CIGUtilities.KeepRectInsideBoundsWhileKeepingAspectRatio(_maxIconBounds, sizeKepperRect);
 		IconSprite.width = (int)rect.width;
 		IconSprite.height = (int)rect.height;
+		if (_backgroundHeight == 0)
+		{
+			_backgroundHeight = Background.height;
+		}
 		// Past the last level the achievement shows as maxed out, with rewards hidden and a
 		// shorter background.
 		if (achievement.Level >= achievement.Levels.Count)
@@ -51,6 +57,7 @@ public class AchievementPopupView : PopupBaseView
 			return;
 		}
 		((Behaviour)Currency1Toggle).enabled = (((Behaviour)ReceiveLabel).enabled = true);
+		Background.height = _backgroundHeight;
 		float valueF = achievement.ScaledValue;
 		float targetF = achievement.ScaledTarget(achievement.Level);
 		string titleText = Localization.Get(CIGUtilities.IsSingular(targetF) ? achievement.TitleSingular : achievement.TitlePlural);

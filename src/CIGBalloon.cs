@@ -180,7 +180,12 @@ public class CIGGiftBalloon : CIGSpeechBalloon
         get
         {
             // Deliberately skips base.IsAvailable, because the base check returns false exactly
-            // when gifts are active.
+            // when gifts are active. The achievement manager is looked up here as well because
+            // IsAvailable can be read before Start has run.
+            if (_achievementManager == null)
+            {
+                _achievementManager = GameObject.Find("/Island").GetComponent<CIGAchievementManager>();
+            }
             return _achievementManager.CitizenGifts.IsActive == true;
         }
     }

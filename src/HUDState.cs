@@ -163,6 +163,11 @@ public class HUDState : State
         if (this.island != null)
         {
             this.island.gameState.ValueChanged -= this.GameStateValueChanged;
+            var saleManager = this.island.GetComponent<CIGSaleManager>();
+            if (saleManager != null)
+            {
+                saleManager.SaleChanged -= this.OnSaleChanged;
+            }
         }
 
         // The IsAvailable check keeps teardown from reaching Instance when the boost manager may
@@ -172,6 +177,11 @@ public class HUDState : State
             SingletonMonobehaviour<CIGTimeBoostManager>.Instance.BoostStart -= OnTimeBoostStart;
             SingletonMonobehaviour<CIGTimeBoostManager>.Instance.BoostEnd -= OnTimeBoostEnd;
             SingletonMonobehaviour<CIGTimeBoostManager>.Instance.BoostIncreaseAvailable -= OnBoostIncreaseAvailable;
+        }
+
+        if (SingletonMonobehaviour<TimedEventCollectableItemManager>.IsAvailable)
+        {
+            SingletonMonobehaviour<TimedEventCollectableItemManager>.Instance.RewardUnlocked -= OnNewTimedEventRewardAvailable;
         }
 
         if (this.cityIsland != null)

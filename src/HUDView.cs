@@ -624,7 +624,7 @@ public class HUDView : GUIView
         if (string.IsNullOrEmpty(timeleft))
         {
             // The active state is changed only when it differs from what is wanted.
-            if (this.SaleLabel.cachedGameObject.activeInHierarchy)
+            if (this.SaleLabel.cachedGameObject.activeSelf)
             {
                 this.SaleLabel.cachedGameObject.SetActive(false);
             }

@@ -90,8 +90,8 @@ public class MoreCashGoldPopupState : SingletonMonobehaviour<MoreCashGoldPopupSt
             decimal useCash = (cashBalance < 0 || cashBalance < SingletonMonobehaviour<CIGVariables>.Instance.GoldToCashRatio) ? 0 : cashBalance;
             // At least 1 gold is always charged. The gold-only price is never lower than the gold
             // part of the mixed price.
-            decimal equalsGoldAmount = Math.Max(1, SingletonMonobehaviour<CIGVariables>.Instance.TranslateCashToGold(purchasePrice.GetValue(currency) - useCash));
-            decimal onlyGoldAmount = Math.Max(equalsGoldAmount, SingletonMonobehaviour<CIGVariables>.Instance.TranslateCashToGold(purchasePrice.GetValue(currency)));
+            decimal equalsGoldAmount = Math.Max(1, SingletonMonobehaviour<CIGVariables>.Instance.TranslateCashToGold(purchasePrice.GetValue("Cash") - useCash));
+            decimal onlyGoldAmount = Math.Max(equalsGoldAmount, SingletonMonobehaviour<CIGVariables>.Instance.TranslateCashToGold(purchasePrice.GetValue("Cash")));
 
             // The mixed option is offered only when some cash is used and the player holds enough
             // gold.
@@ -167,7 +167,7 @@ public class MoreCashGoldPopupState : SingletonMonobehaviour<MoreCashGoldPopupSt
             {
                 if (PopupManager.IsAvailable)
                     PopupManager.Instance.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_failed_title"),
-                        Localization.Get("build_purchase_failed_title"),
+                        Localization.Get("build_purchase_failed_message"),
                         Localization.Get("ok"), null, null, null, null);
             }
             // Closes only when no popup manager was available and the currencies were granted

@@ -160,7 +160,7 @@ public class ShopItemsPopupState : PopupBaseState, IUnityRecyclerViewDataSource
         {
             if (!success)
             {
-                popups.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_failed_title"), Localization.Get("build_purchase_failed_title"), Localization.Get("ok"));
+                popups.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_failed_title"), Localization.Get("build_purchase_failed_message"), Localization.Get("ok"));
                 return;
             }
             Currencies purchased = product.GetCurrencies();

@@ -93,9 +93,9 @@ public class TimedEventCollectableItemManager : SingletonMonobehaviour<TimedEven
         // The end time is stored as ticks so a saved state can be recognised as belonging to an
         // event that has already ended.
         values[ExpirationDateKey] = SingletonMonobehaviour<TimedEventManager>.Instance.ActiveEvent.EndTime.Ticks;
-        // This key is filled from the building reward's collected flag, and on load it sets
-        // ProgressMaximumLevelReached.
-        values[MaximumLevelReachedKey] = _buildingCollectableReward.Collected;
+        // This key is filled from the building reward's collected flag (the loaded flag while the
+        // reward is not built yet), and on load it sets ProgressMaximumLevelReached.
+        values[MaximumLevelReachedKey] = _buildingCollectableReward != null ? _buildingCollectableReward.Collected : ProgressMaximumLevelReached;
         values[CollectedEventItemsCountKey] = _totalCollected;
         values[RewardsClaimedListKey] = _rewardsClaimedList.ToStorage();
     }
@@ -105,7 +105,7 @@ public class TimedEventCollectableItemManager : SingletonMonobehaviour<TimedEven
         // If the key is absent, the value presumably falls back to tick 0, which counts as
         // expired, so progress starts from nothing.
         var expDate = new System.DateTime(values.GetLong(ExpirationDateKey));
-        if (expDate < System.DateTime.UtcNow || !SingletonMonobehaviour<TimedEventManager>.Instance.EventIsActive)
+        if (expDate < System.DateTime.Now || !SingletonMonobehaviour<TimedEventManager>.Instance.EventIsActive)
         {
             // Expired or inactive saves are written over at once so that stale progress is not
             // kept.

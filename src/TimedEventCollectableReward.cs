@@ -34,6 +34,7 @@ public abstract class TimedEventCollectableReward
         // threshold of 10 is unlocked.
         _unlocked = currentAmount >= clicks;
         _collected = collected;
+        _rewardUnlockedEventFired = _unlocked;
         _collectableManager = collectableManager;
         // The subscription is never removed, so the manager keeps this reward alive.
         _collectableManager.RewardStepUpdated += OnRewardStepUpdated;
@@ -43,7 +44,7 @@ public abstract class TimedEventCollectableReward
     {
         _unlocked = currentAmount >= _clicks;
         // The unlock event fires at most once per instance; a reward that was already unlocked at
-        // creation still fires it on the next collected item.
+        // creation does not fire it.
         if (_unlocked && !_rewardUnlockedEventFired)
         {
             FireRewardUnlocked();

@@ -19,7 +19,7 @@ public class TimedEventManager : SingletonMonobehaviour<TimedEventManager>
     }
 
     /// <summary>
-    /// Uses local time, while the deserializer checks expiry against UTC.
+    /// Uses local time, as the deserializer does when it checks expiry.
     /// </summary>
     public bool EventIsActiveAtThisMoment
     {

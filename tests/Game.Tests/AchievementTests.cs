@@ -52,10 +52,15 @@ namespace Game.Tests
             play.Tap("HUDView", "OnRewardsClicked");
             Assert.Contains("ProgressLabel: \"Maxed out!\"", Screen(play));
             play.Restart();
+            var height = play.Get<AchievementPopupView>().Background.height;
             play.Tap("HUDView", "OnProgressUpgradesClicked");
             var screen = Screen(play);
             Assert.Contains("ProgressAmountLabel: \"Maxed out!\"", screen);
             Assert.DoesNotContain("ReceiveLabel", screen);
+            // One still in progress gets the full background back.
+            play.Player.Back();
+            play.Tap("HUDView", "OnProgressRemoveRocksClicked");
+            Assert.Equal(height, play.Get<AchievementPopupView>().Background.height);
             Assert.Empty(EngineRuntime.Exceptions);
         }
 
@@ -95,6 +100,7 @@ namespace Game.Tests
             var names = new[] { "_smileBalloon", "_xpBalloon", "_giftBalloon", "_cashBalloon", "_diamondBalloon" };
             CIGSpeechBalloon Balloon(string name) => (CIGSpeechBalloon)Prefab.Get(play.Get<CIGFeedbackManager>(), name);
             string Available() => string.Join(",", names.Where(n => Balloon(n).IsAvailable));
+            Assert.False(new CIGGiftBalloon().IsAvailable); // read before its Start
             // First minute: no smiles, the diamond waits for its timer, gifts only in a campaign.
             Assert.Equal("_xpBalloon,_cashBalloon", Available());
             play.Player.Wait(55);

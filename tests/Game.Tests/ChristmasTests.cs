@@ -154,7 +154,7 @@ namespace Game.Tests
                 Assert.Equal(4, Items.TotalCollected);
                 Assert.True(Items.CurrencyCollectableRewards[0].Collected);
 
-                Saved["expirationDate"] = DateTime.UtcNow.AddMinutes(-1).Ticks;
+                Saved["expirationDate"] = DateTime.Now.AddMinutes(-1).Ticks;
                 SetActive(play, true);
                 Assert.Equal(0, Items.TotalCollected);
                 Assert.False(Items.CurrencyCollectableRewards[0].Collected);
@@ -167,7 +167,27 @@ namespace Game.Tests
                 Assert.DoesNotContain(EngineRuntime.AllObjects, o => o.GetComponent<TimedEventMovingObject>() != null && o.activeInHierarchy);
                 SetActive(play, true);
                 Assert.Equal(0, Items.TotalCollected);
+
+                // Switched on again before the game reloads, the event saves the next item.
+                var christmas = SetActive(play, false);
+                typeof(TimedEventManager).GetProperty("ActiveEvent").SetValue(play.Get<TimedEventManager>(), christmas);
+                Collect(1);
+                Assert.Equal(1, Saved["collectedEventItemsCount"]);
                 Assert.Empty(EngineRuntime.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void AnUnlockAfterTheHudIsDestroyedLeavesItsViewAlone()
+        {
+            using (var play = new Play())
+            {
+                SetActive(play, true);
+                var exclamation = ((Component)Prefab.Get(play.Get<HUDView>(), "_timedEventExclamation")).gameObject;
+                UnityEngine.Object.Destroy(play.Get<HUDState>().gameObject);
+                play.Player.Wait(0.1f);
+                Collect(3);
+                Assert.False(exclamation.activeSelf);
             }
         }
     }

@@ -145,6 +145,12 @@ public class ShopTests
             play.Tap("BuyMoreCurrencyButton@1", "OnClicked");
             Assert.Equal(30200m, spent.GetValue("Cash"));
             Assert.Equal("9 Gold", state.Balance.LocalizedString());
+
+            // 10 cash and 21 gold short: the gold-only option converts the cash price.
+            state.GiveCurrencies(new Currencies("Cash", 79990));
+            state.SpendCurrencies(new Currencies("Cash", 80000) + new Currencies("Gold", 30), true, null);
+            play.Player.Wait(0.1f);
+            Assert.Contains("Label: \"4 Gold\"", play.Show());
         }
     }
 }
