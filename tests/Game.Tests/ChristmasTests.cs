@@ -16,14 +16,16 @@ namespace Game.Tests
         // selects it, and the game reloads through the loading screen, keeping the DontDestroyOnLoad manager.
         static TimedEvent SetActive(Play play, bool active)
         {
-            var manager = play.Get<TimedEventManager>();
-            var christmas = ((TimedEvent[])Prefab.Get(manager, "_timedEvents"))[0];
-            typeof(TimedEventManager).GetProperty("ActiveEvent").SetValue(manager, active ? christmas : null);
+            var christmas = ((TimedEvent[])Prefab.Get(play.Get<TimedEventManager>(), "_timedEvents"))[0];
+            Select(play, active ? christmas : null);
             christmas.Initialize();
             SceneManager.LoadScene("LoadingScreen");
             play.Player.Wait(1);
             return christmas;
         }
+
+        static void Select(Play play, TimedEvent timedEvent) =>
+            typeof(TimedEventManager).GetProperty("ActiveEvent").SetValue(play.Get<TimedEventManager>(), timedEvent);
 
         static TimedEventCollectableItemManager Items => SingletonMonobehaviour<TimedEventCollectableItemManager>.Instance;
 
@@ -170,7 +172,7 @@ namespace Game.Tests
 
                 // Switched on again before the game reloads, the event saves the next item.
                 var christmas = SetActive(play, false);
-                typeof(TimedEventManager).GetProperty("ActiveEvent").SetValue(play.Get<TimedEventManager>(), christmas);
+                Select(play, christmas);
                 Collect(1);
                 Assert.Equal(1, Saved["collectedEventItemsCount"]);
                 Assert.Empty(EngineRuntime.Exceptions);
