@@ -12,8 +12,7 @@ using UnityEngine;
 public class HUDView : GUIView
 {
     /// <summary>
-    /// Caps how many achievement buttons are active at once. UpdateAchievements uses the literal 6,
-    /// so keep the two in step.
+    /// Caps how many achievement buttons are active at once.
     /// </summary>
     public const int MAX_VISIBLE_ACHIEVEMENTS = 6;
 
@@ -118,10 +117,6 @@ public class HUDView : GUIView
     /// </summary>
     private bool _showRockAchievement = true;
 
-    public HUDView()
-    {
-    }
-
     public void AchievementShown(AchievementDefinition achievement, bool animated)
     {
         // The key must parse to an AchievementType and have a matching button. Enum.Parse throws
@@ -137,22 +132,22 @@ public class HUDView : GUIView
     {
         if (this._achievementManager.Remove_Rocks.Level != this._rockLevel && this._showRockAchievement)
         {
-            int num = 0;
+            int rocksLeft = 0;
             foreach (GridTile tile in this._grid.Tiles)
             {
-                CIGScenery component = tile.GetComponent<CIGScenery>();
-                if (component == null || component.state == BuildingState.Demolishing)
+                CIGScenery scenery = tile.GetComponent<CIGScenery>();
+                if (scenery == null || scenery.state == BuildingState.Demolishing)
                 {
                     continue;
                 }
-                num++;
+                rocksLeft++;
             }
             // The required count is Value / Progress − Value, rounded. When Progress is 0 the
             // threshold becomes −Value, which a count cannot fall below while Value is not
             // negative.
-            float removeRocks = (this._achievementManager.Remove_Rocks.Progress != 0 ? 1f / this._achievementManager.Remove_Rocks.Progress : 0f);
+            float inverseProgress = (this._achievementManager.Remove_Rocks.Progress != 0 ? 1f / this._achievementManager.Remove_Rocks.Progress : 0f);
             // If fewer rocks remain than the next step needs, the achievement is hidden for good.
-            if (num < Mathf.RoundToInt((float)this._achievementManager.Remove_Rocks.Value * removeRocks - (float)this._achievementManager.Remove_Rocks.Value))
+            if (rocksLeft < Mathf.RoundToInt(this._achievementManager.Remove_Rocks.Value * inverseProgress - this._achievementManager.Remove_Rocks.Value))
             {
                 this._showRockAchievement = false;
             }
@@ -169,13 +164,12 @@ public class HUDView : GUIView
 
     private AchievementButton GetButtonFor(CIGEnums.AchievementType achievement)
     {
-        AchievementButton[] achievementButtons = this.AchievementButtons;
-        for (int i = 0; i < (int)achievementButtons.Length; i++)
+        for (int i = 0; i < this.AchievementButtons.Length; i++)
         {
-            AchievementButton component = achievementButtons[i];
-            if (component.Achievement == achievement)
+            AchievementButton button = this.AchievementButtons[i];
+            if (button.Achievement == achievement)
             {
-                return component;
+                return button;
             }
         }
         // Returns null when no button has this type. UpdateAchievements skips such entries.
@@ -431,7 +425,7 @@ public class HUDView : GUIView
     public void ShowArrowAboveButtonIndex(int index)
     {
         // An out-of-range index logs a warning and hides the arrow instead of throwing.
-        if (index < 0 || index >= (int)this.TutorialButtons.Length)
+        if (index < 0 || index >= this.TutorialButtons.Length)
         {
             Debug.LogWarning(string.Format("ShowArrowAboveButtonIndex: incorrect index {0}", index));
             this.HideArrow();
@@ -470,44 +464,44 @@ public class HUDView : GUIView
 
     public void UpdateAchievements(List<AchievementDefinition> sortedAchievements)
     {
-        // num counts the buttons shown so far. Only the first 6 active entries in sorted order are
-        // shown, and later ones are hidden.
-        int num = 0;
+        // shownCount counts the buttons shown so far. Only the first MAX_VISIBLE_ACHIEVEMENTS active
+        // entries in sorted order are shown, and later ones are hidden.
+        int shownCount = 0;
         int count = sortedAchievements.Count;
-        for (int num1 = 0; num1 < count; num1++)
+        for (int i = 0; i < count; i++)
         {
-            CIGEnums.AchievementType achievementType = (CIGEnums.AchievementType)Enum.Parse(typeof(CIGEnums.AchievementType), sortedAchievements[num1].Key);
-            AchievementButton buttonFor = this.GetButtonFor(achievementType);
-            if (buttonFor == null)
+            CIGEnums.AchievementType achievementType = (CIGEnums.AchievementType)Enum.Parse(typeof(CIGEnums.AchievementType), sortedAchievements[i].Key);
+            AchievementButton button = this.GetButtonFor(achievementType);
+            if (button == null)
             {
                 continue;
             }
             // Names carry the sorted position offset by 3; for example, the entry at index 0 of
             // type Buildings becomes "3Buildings".
-            buttonFor.LocalGO.name = string.Concat(num1 + 3, buttonFor.Achievement);
-            bool isActive = sortedAchievements[num1].IsActive && num < 6;
+            button.LocalGO.name = string.Concat(i + 3, button.Achievement);
+            bool isActive = sortedAchievements[i].IsActive && shownCount < MAX_VISIBLE_ACHIEVEMENTS;
             // The rock check runs only for a button that would otherwise show. A hidden rock
-            // button does not use up one of the 6 slots.
+            // button does not use up one of the slots.
             if (isActive && achievementType == CIGEnums.AchievementType.Remove_Rocks && !this.CanShowRockAchievement())
             {
                 isActive = false;
             }
-            buttonFor.LocalGO.SetActive(isActive);
+            button.LocalGO.SetActive(isActive);
             if (isActive)
             {
-                num++;
+                shownCount++;
             }
         }
         // The view is activated briefly so the grid repositions even while the HUD is hidden. Its
         // previous activeSelf is then restored.
-        bool flag = base.gameObject.activeSelf;
-        if (!flag)
+        bool wasActive = base.gameObject.activeSelf;
+        if (!wasActive)
         {
             base.gameObject.SetActive(true);
         }
         this.Grid.repositionNow = true;
         this.Grid.Reposition();
-        base.gameObject.SetActive(flag);
+        base.gameObject.SetActive(wasActive);
     }
 
     public void UpdateBalance(CIGGameState state)
@@ -525,34 +519,34 @@ public class HUDView : GUIView
 
     public void UpdateHappiness(float progress, int happiness, int housing)
     {
-        string str;
+        string smileySprite;
         // With no housing the bar shows 0% and a neutral face, which also avoids dividing by zero.
         if (housing == 0)
         {
             progress = 0f;
-            str = "smiley_ok";
+            smileySprite = "smiley_ok";
         }
         else
         {
             // The ratio can exceed 1. Below 0.75 gives sad, 0.75 to 1 gives ok, and above 1 gives
             // happy; for example, 60/100 is sad and 120/100 is happy. Negative values are clamped
             // to 0.
-            progress = Mathf.Max(0f, (float)happiness / (float)housing);
+            progress = Mathf.Max(0f, (float)happiness / housing);
             if (progress < 0.75f)
             {
-                str = "smiley_sad";
+                smileySprite = "smiley_sad";
             }
             else if (progress <= 1f)
             {
-                str = "smiley_ok";
+                smileySprite = "smiley_ok";
             }
             else
             {
-                str = "smiley_happy";
+                smileySprite = "smiley_happy";
             }
         }
         this.HappynessLabel.text = Formatter.Percentage(progress);
-        this.HappynessSprite.spriteName = str;
+        this.HappynessSprite.spriteName = smileySprite;
         this.HappynessProgressbar.value = progress;
     }
 
@@ -567,7 +561,7 @@ public class HUDView : GUIView
     /// </summary>
     public void UpdateLevelProgress(CIGGameState state)
     {
-        float value = (float)state.Balance.GetValue("XP");
+        float xp = (float)state.Balance.GetValue("XP");
         float previousGeneratedLevelXP = state.PreviousGeneratedLevelXP;
         float currentGeneratedLevelXP = state.CurrentGeneratedLevelXP;
         if (!state.ReachedMaxLevel)
@@ -580,7 +574,7 @@ public class HUDView : GUIView
         {
             // At the max level, the lower bound comes from the table if it still has an entry,
             // otherwise from the generated value. The upper bound is always generated.
-            if (state.Level - 1 < (int)state.Levels.Length)
+            if (state.Level - 1 < state.Levels.Length)
             {
                 previousGeneratedLevelXP = state.Levels[state.Level - 1].XP;
             }
@@ -592,17 +586,17 @@ public class HUDView : GUIView
         }
         // For example, thresholds 100 and 300 with 250 XP give 0.75. Equal thresholds give 0, and
         // the result is clamped to the range 0 to 1.
-        float single = (currentGeneratedLevelXP != previousGeneratedLevelXP ? (value - previousGeneratedLevelXP) / (currentGeneratedLevelXP - previousGeneratedLevelXP) : 0f);
-        if (single < 0f)
+        float progress = (currentGeneratedLevelXP != previousGeneratedLevelXP ? (xp - previousGeneratedLevelXP) / (currentGeneratedLevelXP - previousGeneratedLevelXP) : 0f);
+        if (progress < 0f)
         {
-            single = 0f;
+            progress = 0f;
         }
-        else if (single > 1f)
+        else if (progress > 1f)
         {
-            single = 1f;
+            progress = 1f;
         }
-        this.LevelProgressLabel.text = Formatter.Percentage(single);
-        this.LevelProgressbar.value = single;
+        this.LevelProgressLabel.text = Formatter.Percentage(progress);
+        this.LevelProgressbar.value = progress;
     }
 
     public void UpdatePopulation(float progress, int population, int housing)
