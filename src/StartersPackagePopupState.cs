@@ -57,7 +57,7 @@ public class StartersPackagePopupState : PopupBaseState
 	/// Starts at 4 hours (14400 s) and is replaced by the server's first-deal duration once a pull
 	/// request parses it.
 	/// </summary>
-	private double _dealDuration = 14400.0;
+	private double _dealDuration = DefaultOfferDuration;
 
 	private const double DefaultOfferDuration = 14400.0;
 
@@ -185,7 +185,7 @@ public class StartersPackagePopupState : PopupBaseState
 		{
 			// The caller's callback fires only when the player dismisses the result popup, by
 			// button or by closing it.
-			Action noop = delegate
+			Action reportResult = delegate
 			{
 				if (action != null)
 				{
@@ -194,7 +194,7 @@ public class StartersPackagePopupState : PopupBaseState
 			};
 			if (success)
 			{
-				Currencies currencies = CIGStoreProductExtensions.GetCurrencies(currentProduct);
+				Currencies currencies = currentProduct.GetCurrencies();
 				CIGGameState gameState = SingletonMonobehaviour<GameState>.InstanceAs<CIGGameState>();
 				if (gameState != null)
 				{
@@ -212,12 +212,12 @@ public class StartersPackagePopupState : PopupBaseState
 				Storage.SaveAll(false);
 				if (SingletonMonobehaviour<PopupManager>.IsAvailable)
 				{
-					SingletonMonobehaviour<PopupManager>.Instance.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_succeeded_title"), string.Format(Localization.Get("build_purchase_succeeded_message"), CIGUtilities.LocalizedString(currencies)), Localization.Get("ok"), null, noop, noop, noop);
+					SingletonMonobehaviour<PopupManager>.Instance.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_succeeded_title"), string.Format(Localization.Get("build_purchase_succeeded_message"), currencies.LocalizedString()), Localization.Get("ok"), null, reportResult, reportResult, reportResult);
 				}
 			}
 			else if (SingletonMonobehaviour<PopupManager>.IsAvailable)
 			{
-				SingletonMonobehaviour<PopupManager>.Instance.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_failed_title"), string.Format(Localization.Get("build_purchase_failed_message")), Localization.Get("ok"), null, noop, noop, noop);
+				SingletonMonobehaviour<PopupManager>.Instance.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_failed_title"), string.Format(Localization.Get("build_purchase_failed_message")), Localization.Get("ok"), null, reportResult, reportResult, reportResult);
 			}
 		});
 	}
@@ -231,8 +231,8 @@ public class StartersPackagePopupState : PopupBaseState
 		}
 		// Products are matched by a substring of their identifier, so the first product containing
 		// it wins.
-		_diamondPackIAP = _store.GetProductByContainingString(".starterdiamonds");
-		_cashPackIAP = _store.GetProductByContainingString(".startercash");
+		_diamondPackIAP = _store.GetProductByContainingString(DiamondIapName);
+		_cashPackIAP = _store.GetProductByContainingString(CashIapName);
 		if (_diamondPackIAP != null && _cashPackIAP != null)
 		{
 			return true;
@@ -411,7 +411,7 @@ public class StartersPackagePopupState : PopupBaseState
 		if (_currentState < StarterPackageState.IdleBeforeServerCall)
 		{
 			double dealEndingDateInSeconds;
-			if (double.TryParse(SingletonMonobehaviour<CIGWebService>.Instance.GetApiProperty("starterpack_duration_seconds"), out dealEndingDateInSeconds))
+			if (double.TryParse(SingletonMonobehaviour<CIGWebService>.Instance.GetApiProperty(FirstStarterPackDealSecondsServerKey), out dealEndingDateInSeconds))
 			{
 				_dealDuration = dealEndingDateInSeconds;
 				if (_dealInitializedDate > DateTime.MinValue)
@@ -428,7 +428,7 @@ public class StartersPackagePopupState : PopupBaseState
 			}
 		}
 		double dealDurationInSeconds;
-		if (double.TryParse(SingletonMonobehaviour<CIGWebService>.Instance.GetApiProperty("startersPackageDealSeconds"), out dealDurationInSeconds))
+		if (double.TryParse(SingletonMonobehaviour<CIGWebService>.Instance.GetApiProperty(StarterPackDealSecondsServerKey), out dealDurationInSeconds))
 		{
 			TryShowDeal(dealDurationInSeconds, StarterPackageState.ActiveAfterServerCall);
 		}
@@ -453,7 +453,7 @@ public class StartersPackagePopupState : PopupBaseState
 		{
 			// Buying the second pack ends the whole deal; buying only one hides just that pack's
 			// HUD button.
-			if (package.Identifier.Contains(".starterdiamonds"))
+			if (package.Identifier.Contains(DiamondIapName))
 			{
 				((StartersPackagePopupView)View).SetPackageAvailable(CIGEnums.CurrencyType.Gold, false);
 				_boughtDiamondPackage = true;
@@ -466,7 +466,7 @@ public class StartersPackagePopupState : PopupBaseState
 					_hudState.HideStarterPackageDiamondButton();
 				}
 			}
-			else if (package.Identifier.Contains(".startercash"))
+			else if (package.Identifier.Contains(CashIapName))
 			{
 				((StartersPackagePopupView)View).SetPackageAvailable(CIGEnums.CurrencyType.Cash, false);
 				_boughtCashPackage = true;
@@ -526,11 +526,11 @@ public class StartersPackagePopupState : PopupBaseState
 
 	protected void OnSerialize(Dictionary<string, object> values)
 	{
-		values["starter_pack_time_start"] = _dealInitializedDate.ToBinary();
-		values["starter_pack_time_end"] = _dealEndingDate.ToBinary();
-		values["currentState"] = (int)_currentState;
-		values["diamond_package_bought"] = _boughtDiamondPackage;
-		values["cash_package_bought"] = _boughtCashPackage;
+		values[DealTimeStartKey] = _dealInitializedDate.ToBinary();
+		values[DealTimeEndKey] = _dealEndingDate.ToBinary();
+		values[CurrentStateKey] = (int)_currentState;
+		values[DiamondPackageBoughtKey] = _boughtDiamondPackage;
+		values[CashPackageBoughtKey] = _boughtCashPackage;
 	}
 
 	protected void OnDeserialize(Dictionary<string, object> values)
@@ -538,22 +538,19 @@ public class StartersPackagePopupState : PopupBaseState
 		object value;
 		// Each key is read only if it has the expected boxed type, so missing or mistyped entries
 		// keep the field defaults.
-		if (values.TryGetValue("starter_pack_time_end", out value) && value is long)
+		if (values.TryGetValue(DealTimeEndKey, out value) && value is long)
 		{
 			_dealEndingDate = DateTime.FromBinary((long)value);
 		}
-		value = null;
-		if (values.TryGetValue("starter_pack_time_start", out value) && value is long)
+		if (values.TryGetValue(DealTimeStartKey, out value) && value is long)
 		{
 			_dealInitializedDate = DateTime.FromBinary((long)value);
 		}
-		value = null;
-		if (values.TryGetValue("currentState", out value) && value is int)
+		if (values.TryGetValue(CurrentStateKey, out value) && value is int)
 		{
 			_currentState = (StarterPackageState)(int)value;
 		}
-		value = null;
-		if (values.TryGetValue("diamond_package_bought", out value) && value is bool)
+		if (values.TryGetValue(DiamondPackageBoughtKey, out value) && value is bool)
 		{
 			_boughtDiamondPackage = (bool)value;
 			// This runs before Init fetches products, so the HUD button may get a null product
@@ -574,8 +571,7 @@ public class StartersPackagePopupState : PopupBaseState
 				_hudState.HideStarterPackageDiamondButton();
 			}
 		}
-		value = null;
-		if (values.TryGetValue("cash_package_bought", out value) && value is bool)
+		if (values.TryGetValue(CashPackageBoughtKey, out value) && value is bool)
 		{
 			_boughtCashPackage = (bool)value;
 			if (_currentState == StarterPackageState.ActiveAfterTutorial || _currentState == StarterPackageState.ActiveAfterServerCall)
