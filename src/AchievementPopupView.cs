@@ -51,12 +51,12 @@ public class AchievementPopupView : PopupBaseView
 			TitleLabel.text = string.Format(Localization.Get(achievement.TitlePlural), string.Empty);
 			ProgressBar.value = 1f;
 			ProgressAmountLabel.text = Localization.Get("maxed_out");
-			Reward1.text = (Reward2.text = string.Empty);
-			((Behaviour)Currency2Toggle).enabled = (((Behaviour)Currency1Toggle).enabled = (((Behaviour)ReceiveLabel).enabled = false));
+			Reward1.text = Reward2.text = string.Empty;
+			Currency2Toggle.enabled = Currency1Toggle.enabled = ReceiveLabel.enabled = false;
 			Background.height = 350;
 			return;
 		}
-		((Behaviour)Currency1Toggle).enabled = (((Behaviour)ReceiveLabel).enabled = true);
+		Currency1Toggle.enabled = ReceiveLabel.enabled = true;
 		Background.height = _backgroundHeight;
 		float valueF = achievement.ScaledValue;
 		float targetF = achievement.ScaledTarget(achievement.Level);
@@ -64,17 +64,15 @@ public class AchievementPopupView : PopupBaseView
 		TitleLabel.text = string.Format(titleText, targetF);
 		ProgressBar.value = valueF / targetF;
 		ProgressAmountLabel.text = string.Format("{0}/{1}", Mathf.Floor(valueF), Mathf.Floor(targetF));
-		Currencies currencies;
+		Currencies rewards;
 		if (achievement.Level >= achievement.Levels.Count)
 		{
-			Currencies currencies2 = Currencies.Zero;
-			currencies = currencies2;
+			rewards = Currencies.Zero;
 		}
 		else
 		{
-			currencies = achievement.Levels[achievement.Level].Reward;
+			rewards = achievement.Levels[achievement.Level].Reward;
 		}
-		Currencies rewards = currencies;
 		bool hasCash = CIGUtilities.HasCash(rewards);
 		bool hasGold = CIGUtilities.HasGold(rewards);
 		// The first slot shows Cash when present, otherwise Gold. The second slot shows only when
@@ -83,6 +81,6 @@ public class AchievementPopupView : PopupBaseView
 		Currency1Toggle.Toggle(!hasCash);
 		Reward2.text = IXBEROEngine.Formatter.GameCurrency(rewards.GetValue("Gold"));
 		Currency2Toggle.Toggle(true);
-		((Behaviour)Currency2Toggle).enabled = (((Behaviour)Reward2).enabled = (hasCash && hasGold));
+		Currency2Toggle.enabled = Reward2.enabled = hasCash && hasGold;
 	}
 }

@@ -87,23 +87,19 @@ public static class CIGUtilities
 	{
 		float width = r.width;
 		float height = r.height;
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
-		num2 = bounds.width / width;
-		num3 = bounds.height / height;
-		if (num3 < num2)
+		float scale;
+		float widthRatio = bounds.width / width;
+		float heightRatio = bounds.height / height;
+		if (heightRatio < widthRatio)
 		{
-			num = num3;
+			scale = heightRatio;
 		}
 		else
 		{
-			num = num2;
+			scale = widthRatio;
 		}
-		float width2 = width * num;
-		float height2 = height * num;
 		// The result keeps the bounds origin and is not centred within the bounds.
-		return new Rect(bounds.x, bounds.y, width2, height2);
+		return new Rect(bounds.x, bounds.y, width * scale, height * scale);
 	}
 
 	/// <summary>
@@ -120,13 +116,13 @@ public static class CIGUtilities
 		{
 			return -1;
 		}
-		int @value = Mathf.FloorToInt((float)a.PurchasePrice.GetValue("Gold"));
-		int value2 = Mathf.FloorToInt((float)b.PurchasePrice.GetValue("Gold"));
-		if (@value < value2)
+		int goldA = Mathf.FloorToInt((float)a.PurchasePrice.GetValue("Gold"));
+		int goldB = Mathf.FloorToInt((float)b.PurchasePrice.GetValue("Gold"));
+		if (goldA < goldB)
 		{
 			return 1;
 		}
-		if (@value > value2)
+		if (goldA > goldB)
 		{
 			return -1;
 		}
