@@ -36,10 +36,6 @@ public class BuildingPopupView : PopupBaseView
 
     private CIGBuilding building;
 
-    public BuildingPopupView()
-    {
-    }
-
     public override void Init()
     {
         base.Init();
@@ -157,7 +153,7 @@ public class BuildingPopupView : PopupBaseView
     {
         // The icon is fitted into the box stored by Init, so repeated calls do not compound the
         // scaling.
-        Rect rect = CIGUtilities.ScaleSprite(new Rect(0f, 0f, (float)this.iconWidth, (float)this.iconHeight), sprite);
+        Rect rect = CIGUtilities.ScaleSprite(new Rect(0f, 0f, this.iconWidth, this.iconHeight), sprite);
         this.BuildingSprite.sprite2D = sprite;
         this.BuildingSprite.width = Mathf.RoundToInt(rect.width);
         this.BuildingSprite.height = Mathf.RoundToInt(rect.height);
@@ -174,7 +170,7 @@ public class BuildingPopupView : PopupBaseView
         // is laid out first, then each scaler.
         this.Container.enabled = true;
         this.Container.Reposition();
-        for (int i = 0; i < (int)this.Scalers.Length; i++)
+        for (int i = 0; i < this.Scalers.Length; i++)
         {
             this.Scalers[i].enabled = true;
             this.Scalers[i].Reposition();

@@ -21,10 +21,6 @@ public class BuyBuildingPopupView : PopupBaseView
 
     private int iconHeight;
 
-    public BuyBuildingPopupView()
-    {
-    }
-
     public override void Init()
     {
         base.Init();
@@ -43,7 +39,7 @@ public class BuyBuildingPopupView : PopupBaseView
         this.TitleLabel.text = title;
         this.InfoLabel.text = body;
         // Scaling starts from the stored Init size, not from the current sprite size.
-        Rect rect = CIGUtilities.ScaleSprite(new Rect(0f, 0f, (float)this.iconWidth, (float)this.iconHeight), icon);
+        Rect rect = CIGUtilities.ScaleSprite(new Rect(0f, 0f, this.iconWidth, this.iconHeight), icon);
         this.BuildingSprite.sprite2D = icon;
         this.BuildingSprite.width = Mathf.RoundToInt(rect.width);
         this.BuildingSprite.height = Mathf.RoundToInt(rect.height);
@@ -55,7 +51,7 @@ public class BuyBuildingPopupView : PopupBaseView
         // Relayout after the text and icon change, container first, then the scalers.
         this.Container.enabled = true;
         this.Container.Reposition();
-        for (int i = 0; i < (int)this.Scalers.Length; i++)
+        for (int i = 0; i < this.Scalers.Length; i++)
         {
             this.Scalers[i].enabled = true;
             this.Scalers[i].Reposition();

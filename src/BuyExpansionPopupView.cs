@@ -10,10 +10,6 @@ public class BuyExpansionPopupView : PopupBaseView
 
     public UILabel CashLabel;
 
-    public BuyExpansionPopupView()
-    {
-    }
-
     public void OnBuyWithCashClicked()
     {
         if (!base.PopupState.Closed)
@@ -32,10 +28,10 @@ public class BuyExpansionPopupView : PopupBaseView
 
     public void SetPrice(IXBEROEngine.Currencies price)
     {
-        string gameCurrency = IXBEROEngine.Formatter.GameCurrency(price.GetValue("Gold"));
-        string str = IXBEROEngine.Formatter.GameCurrency(price.GetValue("Cash"));
+        string goldPrice = IXBEROEngine.Formatter.GameCurrency(price.GetValue("Gold"));
+        string cashPrice = IXBEROEngine.Formatter.GameCurrency(price.GetValue("Cash"));
         // The gold price is shown with the diamonds text.
-        this.GoldLabel.text = string.Format(Localization.Get("buy_with_diamonds"), gameCurrency);
-        this.CashLabel.text = string.Format(Localization.Get("buy_with_cash"), str);
+        this.GoldLabel.text = string.Format(Localization.Get("buy_with_diamonds"), goldPrice);
+        this.CashLabel.text = string.Format(Localization.Get("buy_with_cash"), cashPrice);
     }
 }

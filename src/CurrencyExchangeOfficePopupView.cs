@@ -12,10 +12,6 @@ public class CurrencyExchangeOfficePopupView : PopupBaseView
 
     private List<GameObject> instantiatedObjects = new List<GameObject>();
 
-    public CurrencyExchangeOfficePopupView()
-    {
-    }
-
     /// <summary>
     /// Pops the unlimited-FPS request pushed in Open. Each Open must be matched by a Close, or the
     /// limiter keeps the request.
@@ -35,18 +31,18 @@ public class CurrencyExchangeOfficePopupView : PopupBaseView
             UnityEngine.Object.Destroy(instantiatedObject);
         }
         this.instantiatedObjects.Clear();
-        for (int i = 0; i < (int)deals.Length; i++)
+        for (int i = 0; i < deals.Length; i++)
         {
-            GameObject timeText = NGUITools.AddChild(this.Grid.gameObject, this.ExchangeCurrencyButtonPrefab);
-            this.instantiatedObjects.Add(timeText);
+            GameObject buttonObject = NGUITools.AddChild(this.Grid.gameObject, this.ExchangeCurrencyButtonPrefab);
+            this.instantiatedObjects.Add(buttonObject);
             // The index prefix gives each button a distinct name in deal order, for example "0"
             // plus the prefab name.
-            timeText.name = string.Concat(i, timeText.name);
-            ExchangeButton component = timeText.GetComponent<ExchangeButton>();
+            buttonObject.name = string.Concat(i, buttonObject.name);
+            ExchangeButton exchangeButton = buttonObject.GetComponent<ExchangeButton>();
             // The first deal is treated as if its predecessor were active. Each later deal
             // receives whether the deal before it is active.
-            component.SetExchangeDeal(deals[i], base.State as PopupBaseState, (i <= 0 ? true : deals[i - 1].Active));
-            component.Panel.depth = 101;
+            exchangeButton.SetExchangeDeal(deals[i], base.State as PopupBaseState, (i <= 0 ? true : deals[i - 1].Active));
+            exchangeButton.Panel.depth = 101;
         }
         // Object.Destroy takes effect at the end of the frame. The grid is repositioned one frame
         // later so that removed buttons are no longer laid out.

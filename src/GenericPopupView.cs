@@ -29,10 +29,6 @@ public class GenericPopupView : PopupBaseView
     /// </summary>
     private Rect maxSize = new Rect(0f, 0f, 220f, 220f);
 
-    public GenericPopupView()
-    {
-    }
-
     public override void OnBlackOverlayClicked()
     {
         // A click on the overlay closes the popup only if the state allows it.
@@ -74,7 +70,7 @@ public class GenericPopupView : PopupBaseView
                 // The atlas size includes the sprite's padding, so the whole padded frame is
                 // fitted into maxSize. If the sprite is not found, the widget keeps its previous
                 // size.
-                Rect rect = CIGUtilities.KeepRectInsideBoundsWhileKeepingAspectRatio(this.maxSize, new Rect(0f, 0f, (float)(atlasSprite.width + atlasSprite.paddingLeft + atlasSprite.paddingRight), (float)(atlasSprite.height + atlasSprite.paddingBottom + atlasSprite.paddingTop)));
+                Rect rect = CIGUtilities.KeepRectInsideBoundsWhileKeepingAspectRatio(this.maxSize, new Rect(0f, 0f, atlasSprite.width + atlasSprite.paddingLeft + atlasSprite.paddingRight, atlasSprite.height + atlasSprite.paddingBottom + atlasSprite.paddingTop));
                 this.nguiSprite.width = (int)rect.width;
                 this.nguiSprite.height = (int)rect.height;
             }
@@ -83,9 +79,9 @@ public class GenericPopupView : PopupBaseView
         if (icon != null)
         {
             this.iconSprite.sprite2D = icon;
-            Rect rect1 = CIGUtilities.ScaleSprite(this.maxSize, icon);
-            this.iconSprite.width = Mathf.RoundToInt(rect1.width);
-            this.iconSprite.height = Mathf.RoundToInt(rect1.height);
+            Rect iconRect = CIGUtilities.ScaleSprite(this.maxSize, icon);
+            this.iconSprite.width = Mathf.RoundToInt(iconRect.width);
+            this.iconSprite.height = Mathf.RoundToInt(iconRect.height);
         }
         this.iconSprite.cachedGameObject.SetActive(icon != null);
         this.greenButton.gameObject.SetActive(!string.IsNullOrEmpty(greentext));

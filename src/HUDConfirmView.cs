@@ -13,10 +13,6 @@ public class HUDConfirmView : GUIView
 
     public UIButton flipButton;
 
-    public HUDConfirmView()
-    {
-    }
-
     public override void Close()
     {
         base.Close();

@@ -27,10 +27,6 @@ public class HUDState : State
     /// </summary>
     private GameObject[] inactiveGameObjects;
 
-    public HUDState()
-    {
-    }
-
     public virtual void Start()
     {
         this.manager = SingletonMonobehaviour<PopupManager>.Instance;

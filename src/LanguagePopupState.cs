@@ -4,10 +4,6 @@ using IXBERO.Core;
 
 public class LanguagePopupState : PopupBaseState
 {
-    public LanguagePopupState()
-    {
-    }
-
     public void SelectLanguage(Language language)
     {
         // Records that the player picked a language explicitly, then applies the choice and

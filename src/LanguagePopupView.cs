@@ -2,19 +2,15 @@ using UnityEngine;
 
 public class LanguagePopupView : PopupBaseView
 {
-    public LanguagePopupView()
-    {
-    }
-
     /// <summary>
     /// Clicks on objects without a LanguageItem are ignored.
     /// </summary>
     public void OnLanguageSelected(GameObject go)
     {
-        LanguageItem component = go.GetComponent<LanguageItem>();
-        if (component != null)
+        LanguageItem languageItem = go.GetComponent<LanguageItem>();
+        if (languageItem != null)
         {
-            (base.State as LanguagePopupState).SelectLanguage(Language.Get(component.language));
+            (base.State as LanguagePopupState).SelectLanguage(Language.Get(languageItem.language));
         }
     }
 
@@ -22,10 +18,10 @@ public class LanguagePopupView : PopupBaseView
     {
         base.Open();
         // The grid is repositioned on every open. A missing grid is allowed.
-        UIGridPivot componentInChildren = base.GetComponentInChildren<UIGridPivot>();
-        if (componentInChildren != null)
+        UIGridPivot grid = base.GetComponentInChildren<UIGridPivot>();
+        if (grid != null)
         {
-            componentInChildren.Reposition();
+            grid.Reposition();
         }
     }
 }

@@ -13,10 +13,6 @@ public class LevelUpPopupState : PopupBaseState
     private const string RewardReceivedKey = "reward_you_have_received";
     private const string CashKey = "cash";
 
-    public LevelUpPopupState()
-    {
-    }
-
     public override void Leave(State newState)
     {
         base.Leave(newState);
