@@ -108,8 +108,7 @@ public class CIGCommunityBuilding : CIGBuilding {
 		get {
 			CIGVariables variables = SingletonMonobehaviour<CIGVariables>.Instance;
 
-			decimal upgradeCost;
-			upgradeCost = UpgradeHappiness(CurrentLevel + 1);
+			decimal upgradeCost = UpgradeHappiness(CurrentLevel + 1);
 			upgradeCost *= (decimal)variables.UpgradeCostPerHappiness;
 			upgradeCost *= (decimal)variables.UpgradeEnvironmentalMultiplier( CurrentLevel );
 

@@ -121,8 +121,7 @@ public class TimedEventCollectableItemManager : SingletonMonobehaviour<TimedEven
         {
             _rewardsClaimedList.FromStorage((Dictionary<string, object>)obj);
         }
-        
-        obj = null;
+
         if (values.TryGetValue(MaximumLevelReachedKey, out obj) && obj is bool)
         {
             ProgressMaximumLevelReached = (bool)obj;

@@ -55,7 +55,7 @@ public class TimedEventProgressPopupState : PopupBaseState
 		TimedEventBuildingCollectableReward buildingCollectableReward = SingletonMonobehaviour<TimedEventCollectableItemManager>.Instance.BuildingCollectableReward;
 		// Progress is collected over the building's click target. For example, 30 collected of 120
 		// clicks gives 0.25.
-		float barPercentage = (float)SingletonMonobehaviour<TimedEventCollectableItemManager>.Instance.TotalCollected / (float)buildingCollectableReward.Clicks;
+		float barPercentage = (float)SingletonMonobehaviour<TimedEventCollectableItemManager>.Instance.TotalCollected / buildingCollectableReward.Clicks;
 		// Reaching the maximum level is mirrored from the building reward's unlocked flag each
 		// time the popup opens.
 		SingletonMonobehaviour<TimedEventCollectableItemManager>.Instance.ProgressMaximumLevelReached = buildingCollectableReward.Unlocked;
@@ -70,7 +70,7 @@ public class TimedEventProgressPopupState : PopupBaseState
 		{
 			// Each step sits where its click count falls on the building's scale. For example, 60
 			// of 120 clicks places it at 0.5.
-			float barPercentage = (float)currencyReward.Clicks / (float)buildingReward.Clicks;
+			float barPercentage = (float)currencyReward.Clicks / buildingReward.Clicks;
 			((TimedEventProgressPopupView)View).CreateRewardStep(barPercentage, currencyReward);
 		}
 	}
