@@ -217,7 +217,7 @@ public class StartersPackagePopupState : PopupBaseState
 			}
 			else if (SingletonMonobehaviour<PopupManager>.IsAvailable)
 			{
-				SingletonMonobehaviour<PopupManager>.Instance.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_failed_title"), string.Format(Localization.Get("build_purchase_failed_message")), Localization.Get("ok"), null, reportResult, reportResult, reportResult);
+				SingletonMonobehaviour<PopupManager>.Instance.ShowOrUpdateGenericPopup(null, Localization.Get("build_purchase_failed_title"), Localization.Get("build_purchase_failed_message"), Localization.Get("ok"), null, reportResult, reportResult, reportResult);
 			}
 		});
 	}
